@@ -49,6 +49,8 @@ namespace SNShare
 
         private void SNShare_Load(object sender, EventArgs e)
         {
+            // Mono raises Load again when StartForm_Tick changes ShowInTaskbar; the start runs once.
+            this.Load -= new EventHandler(this.SNShare_Load);
             StartInfo startInfo = new StartInfo();
             startInfo.Show();
             IPHostEntry ipEntry = Dns.Resolve(Dns.GetHostName());
@@ -57,7 +59,7 @@ namespace SNShare
             string initpath;
             // With no saved root, Init waits until the folder dialog closes with a path chosen;
             // otherwise it runs here at once.
-            if (!File.Exists("profile\\shandiansharefolderroot.dll"))  //没有设置共享文件夹
+            if (!File.Exists(Path.Combine("profile", "shandiansharefolderroot.dll")))  //没有设置共享文件夹
             {
                 SetFolder();
             }
@@ -188,14 +190,14 @@ namespace SNShare
                                 if (fileDialog.ShowDialog() == DialogResult.OK)
                                 {
                                     sendMessage += "0/";
-                                    sendMessage = sendMessage + fileDialog.FileName+'/';
+                                    sendMessage = sendMessage + fileDialog.FileName.Replace('/', '\\')+'/';
                                     rnsClient.GetLanUserSearch().CanIncetProtocol(usersView.SelectedNode.Parent.Text, sendMessage);
                                 }
                             }
                             else if (folderDialog.ShowDialog() == DialogResult.OK)   //传递文件夹
                             {
                                 sendMessage += "1/";
-                                sendMessage = sendMessage + folderDialog.SelectedPath+'/';
+                                sendMessage = sendMessage + folderDialog.SelectedPath.Replace('/', '\\')+'/';
                                 rnsClient.GetLanUserSearch().CanIncetProtocol(usersView.SelectedNode.Parent.Text, sendMessage);
                             }
                         }
@@ -247,13 +249,8 @@ namespace SNShare
                 {
                     ListView clickView = (ListView)sender;
                     ListViewItem listItem = clickView.GetItemAt(e.X, e.Y);
-                    string clickItem = listItem.ToString();
-                    // ListViewItem.ToString returns "ListViewItem: {text}", so the text between
-                    // the braces is taken, and the part before any '?' is the item name.
-                    string[] items1 = clickItem.Split('{');
-                    clickItem = items1[1];
-                    string[] items2 = clickItem.Split('}');
-                    clickItem = items2[0];
+                    // The part of the item's text before any '?' is the item name.
+                    string clickItem = listItem.Text;
                     string[] items = clickItem.Split('?');
                     TcpClient client = new TcpClient(AddressFamily.InterNetwork);
                     // Tile views browse a peer's folder; List views hold search results (see
@@ -601,11 +598,7 @@ namespace SNShare
         {
             try
             {
-                string item = rightlvi.ToString();
-                string[] items1 = item.Split('{');
-                item = items1[1];
-                string[] items2 = item.Split('}');
-                item = items2[0];
+                string item = rightlvi.Text;
                 string[] items = item.Split('?');
                 TcpClient client = new TcpClient(AddressFamily.InterNetwork);
                 if (rightlv.View == View.Tile)

@@ -252,6 +252,7 @@ namespace FileServer
 			try{
 				System.GC.Collect();
 				this.fileInfoHash = new FileInfoHash(initPath);
+				this.fileInfoHash.UpdateTimes += new FileInfoHash.FileEventHander(fileInfoHash_UpdateTimes);
 				fileThread = new Thread(new ThreadStart(fileInfoHash.HashStart));
 				fileThread.IsBackground = true;
 				fileThread.Priority = ThreadPriority.BelowNormal;

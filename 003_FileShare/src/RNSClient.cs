@@ -109,6 +109,14 @@ namespace FileShare
 				{
 					try
 					{
+						// A chunk holds M bytes; the last one holds FileLength%M when that is not 0.
+						// A read returns what has arrived, so the rest of the chunk is read first.
+						int theLastSize=(int)((serverInfo.FileLength-1)%M+1);
+						int chunk=9+(data[1]=="MORE"||theLastSize<=0?(int)M:theLastSize);
+						for(int n=1;bytes<chunk&&n>0;bytes+=n)
+						{
+							n=serverInfo.NetStream.Read(serverInfo.Data,bytes,chunk-bytes);
+						}
 						if(data[1]=="MORE")
 						{
 							serverInfo.Write.Write(serverInfo.Data,9,(int)M);
@@ -119,7 +127,6 @@ namespace FileShare
 
 							try
 							{
-								int theLastSize=(int)(serverInfo.FileLength%M);
 								serverInfo.Write.Write(serverInfo.Data,9,theLastSize);
 								serverInfo.Write.Flush();
 							}

@@ -149,6 +149,7 @@ namespace FileShare
 						clientInfo.fileReady.Set();
 						break;
 					case "ClientClose":
+						clientInfo.fileReady.Set();
 						try
 						{
 							clientInfo.NetStream.Close();
@@ -345,7 +346,7 @@ namespace FileShare
 				{
 					try
 					{
-						read=new FileStream(sendInfo.name,FileMode.Open);
+						read=new FileStream(sendInfo.name,FileMode.Open,FileAccess.Read);
 						isRead=true;
 
 						byte[] b=new byte[M+9];
@@ -476,7 +477,7 @@ namespace FileShare
 					if((fi.Attributes&FileAttributes.System)!=FileAttributes.System||(fi.Attributes&FileAttributes.Hidden)!=FileAttributes.Hidden||(fi.Attributes&FileAttributes.Encrypted)!=FileAttributes.Encrypted)
 					{
 						clientInfo.folderReady.Reset();
-						SendData(clientInfo,"WillSendFolderFile/"+initPath+'/'+filesPath[i]+'/'+fi.Length.ToString()+'/');
+						SendData(clientInfo,"WillSendFolderFile/"+initPath+'/'+filesPath[i].Replace('/','\\')+'/'+fi.Length.ToString()+'/');
 						clientInfo.folderReady.WaitOne();
 						SendInfo sendInfo;
 

@@ -192,7 +192,7 @@ namespace LanFiles
                     this.fi = new System.IO.FileInfo(text2);
                     if (((this.fi.Attributes & System.IO.FileAttributes.System) != System.IO.FileAttributes.System) || ((this.fi.Attributes & System.IO.FileAttributes.Hidden) != System.IO.FileAttributes.Hidden) || ((this.fi.Attributes & System.IO.FileAttributes.Encrypted) != System.IO.FileAttributes.Encrypted))
                     {
-                        textArray1 = text2.Split(new char[] { '\\' });
+                        textArray1 = text2.Split(new char[] { '\\', '/' });
                         this.length = ((double)this.fi.Length) / M;
                         // Appends "name?sizeMB/", for example "a.txt?1.50MB/". The name is
                         // lower-cased and trimmed, matching the keys used in CreateMatchString.
@@ -209,10 +209,11 @@ namespace LanFiles
                     this.fat = System.IO.File.GetAttributes(text3);
                     if (((this.fat & System.IO.FileAttributes.Hidden) != System.IO.FileAttributes.Hidden) || ((this.fat & System.IO.FileAttributes.System) != System.IO.FileAttributes.System))
                     {
-                        string[] textArray2 = text3.Split(new char[] { '\\' });
+                        string[] textArray2 = text3.Split(new char[] { '\\', '/' });
                         // Appends "~name/" for each subfolder, before recursing into it.
                         this.fileInfoHash[text1] = this.fileInfoHash[text1] + Flag.ToString() + textArray2[textArray2.Length - 1] + '/';
-                        this.CreateFilesInfo(text3);
+                        // Folder keys keep the '\' form in which clients ask for them.
+                        this.CreateFilesInfo(text3.Replace('/', '\\'));
                         // Each subfolder adds a 30 ms pause, so scan time grows with the folder
                         // count.
                         System.Threading.Thread.Sleep(30);

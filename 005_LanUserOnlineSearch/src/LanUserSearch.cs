@@ -91,7 +91,7 @@ namespace LanUserOnlineSearch
 			{
 				ProcessStartInfo processStartInfo = new ProcessStartInfo();
 				processStartInfo.FileName = "FileServer.exe";
-				processStartInfo.Arguments = this.initPath;
+				processStartInfo.Arguments = "\"" + this.initPath + "\"";
 				Process process = new Process();
 				process.StartInfo = processStartInfo;
 				process.Start();
@@ -372,7 +372,7 @@ namespace LanUserOnlineSearch
 			string data = "ICanShare/" + this.hostIP+'/';
 			foreach(String str in fileNames)
 			{
-				String tmp = data +str+'/';
+				String tmp = data +str.Replace('/','\\')+'/';
 				this.Send(ip , tmp );
 			}
 		}

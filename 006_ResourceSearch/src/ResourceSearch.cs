@@ -283,7 +283,7 @@ namespace ResourceSearch
                 receiveFilesInfo.file = expectationData[0];
                 receiveFilesInfo.IP = IP;
                 receiveFilesInfo.expectation = expectation;
-                string[] asd = expectationData[0].Split('\\');
+                string[] asd = expectationData[0].Split('\\', '/');
                 string aaa = IP.ToString();
                 string[] bcd = aaa.Split('.');
                 msg = MsgFormat(asd[asd.Length - 1], bcd, expectation);  // 用于前台显示的信息

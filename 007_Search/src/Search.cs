@@ -71,7 +71,7 @@ namespace Search
             matchFiles = new List<MatchFileInfo>();
             matchFileInfo = new MatchFileInfo();
             filesPathList = new List<FileStruct>();
-            sw = new StreamWriter("f:\\test.txt");
+            sw = new StreamWriter(Path.Combine(Path.GetTempPath(), "test.txt"));
             filesUpdateTime = new Thread(UpdateFiles);//文件更新线程
             filesUpdateTime.Start();
         }
@@ -184,7 +184,7 @@ namespace Search
             {
                 try
                 {
-                    temp = s.Split('\\');
+                    temp = s.Split('\\', '/');
                     fileStruct.fileName = temp[temp.Length - 1];
                     fileStruct.path = s;
                     // fileStruct is a single field reused for every entry; each Add records the
