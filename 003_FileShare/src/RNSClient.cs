@@ -181,7 +181,8 @@ namespace FileShare
 					{
 					}
 				}
-				if(!serverInfo.IsExit)
+				// A read of 0 bytes means the server has closed the connection.
+				if(!serverInfo.IsExit&&bytes>0)
 				{
 					serverInfo.InitReadArray();
 					serverInfo.NetStream.BeginRead(serverInfo.Data,0,serverInfo.Data.Length,new AsyncCallback(ReadCallBack),serverInfo);

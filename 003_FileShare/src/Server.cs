@@ -267,7 +267,8 @@ namespace FileShare
 				int bytes=clientInfo.NetStream.EndRead(ar);
 		
             
-				string msg=System.Text.Encoding.UTF8.GetString(clientInfo.ReadData,0,bytes);
+				// A read of 0 bytes means the client has closed the connection, with or without its ClientClose.
+				string msg=bytes>0?System.Text.Encoding.UTF8.GetString(clientInfo.ReadData,0,bytes):"ClientClose/";
 				Parse(msg,clientInfo);
 				if(!isExit)
 				{

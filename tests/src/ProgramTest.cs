@@ -1,0 +1,374 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using FileShare;
+using LanUserOnlineSearch;
+using Microsoft.Win32;
+using NUnit.Framework;
+
+namespace SNShare.Tests.Running
+{
+    // One start of the program with a saved root, used as its own peer on 127.0.0.1, as
+    // HOST.md describes. Downloads land in the same share root, so a name there becomes name(0).ext.
+    [TestFixture]
+    public class ProgramTest
+    {
+        private const string RunKey = "Software\\Microsoft\\Windows\\CurrentVersion\\Run";
+        private byte[] big, mib, twice, x, y;
+
+        [TestFixtureSetUp]
+        public void StartTheProgram()
+        {
+            Driver.MakeRoot();
+            string r = Driver.RootSlash;
+            File.WriteAllText(Path.Combine(r, "a.txt"), "hello");
+            Directory.CreateDirectory(Path.Combine(r, "sub"));
+            File.WriteAllText(Path.Combine(r, "sub/b.txt"), "inner");
+            foreach (string name in new string[] { "song one.mp3", "song two.txt", "other.doc", "c.txt", "d.txt" })
+                File.WriteAllText(Path.Combine(r, name), name);
+            big = Driver.Bytes("big.bin", 3000000);
+            mib = Driver.Bytes("mib.bin", 1048576);
+            twice = Driver.Bytes("twice.bin", 70000);
+            Directory.CreateDirectory(Path.Combine(r, "dir/deep"));
+            x = Driver.Bytes("dir/x.bin", 1500000);
+            y = Driver.Bytes("dir/deep/y.bin", 10);
+            Directory.CreateDirectory("profile");
+            File.WriteAllText(Path.Combine("profile", "shandiansharefolderroot.dll"), "shandianlanresoucesshareofrootsharefolderis/" + Driver.Root + "/don'tchangeit\r\n");
+            File.WriteAllText("shandianrundsadfsaf.dll", "Hellofdsafdsfds\r\n");
+            Registry.CurrentUser.CreateSubKey(RunKey).DeleteValue("FileServer", false);
+            Driver.Start();
+            // FileServer.exe answers once it has indexed the root.
+            LanUserSearch search = Client().GetLanUserSearch();
+            string listing = "";
+            LanUserSearch.FileInfoEventHander content = delegate(object sender, EventArgs e) { listing = (string)sender; };
+            search.GetContentEvent += content;
+            Driver.WaitFor(delegate { search.RequestFolderContent(Driver.Root, 900); Thread.Sleep(400); return listing.Contains("~dir/"); }, 30, "FileServer.exe");
+            search.GetContentEvent -= content;
+        }
+
+        private static RNSClient Client()
+        {
+            return Driver.Get<RNSClient>("rnsClient");
+        }
+
+        private static List<UserTable> Tabs()
+        {
+            return Driver.UI(delegate { return new List<UserTable>((List<UserTable>)Driver.Get(Driver.Form, "fileExploreList")); });
+        }
+
+        private static string[] Texts(ListView view)
+        {
+            return Driver.UI(delegate
+            {
+                string[] texts = new string[view.Items.Count];
+                for (int i = 0; i < texts.Length; i++)
+                    texts[i] = view.Items[i].Text;
+                return texts;
+            });
+        }
+
+        private static bool Shows(ListView view, params string[] starts)
+        {
+            foreach (string start in starts)
+                if (Array.Find(Texts(view), delegate(string t) { return t.StartsWith(start); }) == null)
+                    return false;
+            return true;
+        }
+
+        private static void Click(ListView view, string start, MouseButtons button, string handler)
+        {
+            Rectangle r = Driver.UI(delegate
+            {
+                foreach (ListViewItem item in view.Items)
+                    if (item.Text.StartsWith(start))
+                        return item.Bounds;
+                return Rectangle.Empty;
+            });
+            Driver.Call(handler, view, new MouseEventArgs(button, 2, r.X + 3, r.Y + 3, 0));
+        }
+
+        private static ListView Connect()
+        {
+            int before = Tabs().Count;
+            Driver.UI(delegate { ((TextBox)Driver.Get(Driver.Form, "IPTextBox")).Text = "127.0.0.1"; return 0; });
+            Driver.Call("connectButton_Click", null, EventArgs.Empty);
+            Driver.WaitFor(delegate { return Tabs().Count == before + 1; }, 20, "a new tab");
+            ListView view = Tabs()[before].listView;
+            Driver.WaitFor(delegate { return Shows(view, "a.txt?", "sub"); }, 20, "the root listing");
+            return view;
+        }
+
+        private static void WaitForOnline(int group)
+        {
+            TreeView users = Driver.Get<TreeView>("usersView");
+            Driver.WaitFor(delegate
+            {
+                foreach (TreeNode node in users.Nodes[group].Nodes)
+                    if (node.Text == "127.0.0.1")
+                        return true;
+                return false;
+            }, 30, "127.0.0.1 in group " + group);
+        }
+
+        private static void Download(string name)
+        {
+            SubmitInfo info = new SubmitInfo();
+            info.ip = "127.0.0.1";
+            info.msg = "DownloadFile/" + Driver.Root + '\\' + name + '/';
+            info.value = 1;
+            Client().BeginConnect(info);
+        }
+
+        // A connection that its peer has closed is not read again and again.
+        private static void AssertNothingSpins()
+        {
+            Thread.Sleep(1000);
+            System.Diagnostics.Process self = System.Diagnostics.Process.GetCurrentProcess();
+            TimeSpan before = self.TotalProcessorTime;
+            Thread.Sleep(2000);
+            self.Refresh();
+            Assert.Less((self.TotalProcessorTime - before).TotalSeconds, 1.0);
+        }
+
+        [Test]
+        public void Job01_13_ALaterStartReadsTheSavedRootWithoutAskingAndLeavesAutoRunAlone()
+        {
+            foreach (Form f in Application.OpenForms)
+                Assert.IsNotInstanceOf(typeof(SetRootFolder), f);
+            Assert.AreEqual(Driver.Root, Driver.Get<string>("initPath"));
+            Driver.WaitFor(delegate { return Driver.CommandLines("FileServer.exe").Count == 1; }, 10, "FileServer.exe");
+            StringAssert.EndsWith(" " + Driver.Root + " ", (string)Driver.CommandLines("FileServer.exe")[0]);
+            Assert.IsNull(Registry.CurrentUser.OpenSubKey(RunKey).GetValue("FileServer"));
+        }
+
+        [Test]
+        public void Job02_TheStartScanAddsThisMachineUnderTheOnlineUsers()
+        {
+            WaitForOnline(0);
+            TreeNode user = Driver.UI(delegate { return Driver.Get<TreeView>("usersView").Nodes[0].Nodes[0]; });
+            Assert.AreEqual("传递资源给我", user.Nodes[0].Text);
+            Assert.AreEqual(System.Net.Dns.GetHostName(), user.Nodes[1].Text);
+        }
+
+        [Test]
+        public void Job03_AnAreaOfTheChosenProvinceIsScannedAndItsUsersListed()
+        {
+            Directory.CreateDirectory("IP分布");
+            File.WriteAllText(Path.Combine("IP分布", "高校.txt"), "127.0.0.1/127.0.0.1/本机\r\n");
+            ComboBox area = Driver.Get<ComboBox>("IPArea");
+            Driver.UI(delegate { Driver.Get<ComboBox>("province").SelectedIndex = 0; return 0; });
+            Assert.AreEqual("1 本机", Driver.UI(delegate { return area.Items.Count + " " + area.Items[0]; }));
+            Driver.UI(delegate { area.SelectedIndex = 0; return 0; });
+            Driver.Call("IPSearch_Click", null, EventArgs.Empty);
+            WaitForOnline(1);
+        }
+
+        [Test]
+        public void Job04_AddAreaStartsTheCollector()
+        {
+            Driver.Call("添加局域ToolStripMenuItem_Click", null, EventArgs.Empty);
+            Driver.WaitFor(delegate { return Driver.CommandLines("IP收集器.exe").Count == 1; }, 10, "IP收集器.exe");
+        }
+
+        [Test]
+        public void Job05_BrowseOpensAFolderGoesUpSwitchesAndClosesTabs()
+        {
+            ListView view = Connect();
+            Click(view, "sub", MouseButtons.Left, "FileExplore_MouseDoubleClick");
+            Driver.WaitFor(delegate { return Shows(view, "转到上一级目录", "b.txt?"); }, 20, "the subfolder");
+            Click(view, "转到上一级目录", MouseButtons.Left, "FileExplore_MouseDoubleClick");
+            Driver.WaitFor(delegate { return Shows(view, "a.txt?", "sub") && !Shows(view, "转到上一级目录"); }, 20, "the root again");
+
+            ListView second = Connect();
+            List<UserTable> tabs = Tabs();
+            Driver.Call("button_Click", tabs[tabs.Count - 2].button.button, EventArgs.Empty);
+            Assert.AreSame(view, Driver.UI(delegate { return Driver.Get<Panel>("filePanel").Controls[0]; }));
+            Driver.Call("button_MouseDown", tabs[tabs.Count - 1].button.button, new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0));
+            Assert.AreEqual(tabs.Count - 1, Tabs().Count);
+            Assert.IsFalse(Tabs().Exists(delegate(UserTable t) { return t.listView == second; }));
+        }
+
+        [Test]
+        public void Job06_DoubleClickingAFileDownloadsItWhole()
+        {
+            ListView view = Connect();
+            Click(view, "big.bin", MouseButtons.Left, "FileExplore_MouseDoubleClick");
+            Driver.WaitForFile("big(0).bin", big);
+            ListBox messages = Driver.Get<ListBox>("fileInfo");
+            Driver.WaitFor(delegate { return messages.Items.Contains("开始下载文件:big.bin") && messages.Items.Contains("big.bin下载完毕!"); }, 10, "the messages");
+        }
+
+        [Test]
+        public void Job06_AFileOfExactlyOneMiBAndAFileDownloadedTwiceArriveWhole()
+        {
+            Download("mib.bin");
+            Driver.WaitForFile("mib(0).bin", mib);
+            Download("twice.bin");
+            Driver.WaitForFile("twice(0).bin", twice);
+            Download("twice.bin");
+            Driver.WaitForFile("twice(1).bin", twice);
+            AssertNothingSpins();
+        }
+
+        [Test]
+        public void Job07_DownloadOnAFolderRecreatesItsTree()
+        {
+            ListView view = Connect();
+            Click(view, "dir", MouseButtons.Right, "fileExplore_MouseDown");
+            Driver.Call("downloadToolStripMenuItem_Click", null, EventArgs.Empty);
+            Driver.WaitForFile("dir/x(0).bin", x);
+            Driver.WaitForFile("dir/deep/y(0).bin", y);
+            AssertNothingSpins();
+        }
+
+        [Test]
+        public void Job08_ASearchListsTheMatchesOfOnlineUsersAndDownloadsOne()
+        {
+            WaitForOnline(0);
+            int before = Tabs().Count;
+            ComboBox word = Driver.Get<ComboBox>("comboBox3");
+            Driver.UI(delegate { word.Text = "欢迎使用闪电搜索..."; return 0; });
+            Driver.Call("searchButton_Click", null, EventArgs.Empty);
+            Assert.AreEqual(before, Tabs().Count, "a placeholder is no search word");
+            Driver.UI(delegate { word.Text = "song"; return 0; });
+            Driver.Call("searchButton_Click", null, EventArgs.Empty);
+            ListView view = Tabs()[before].listView;
+            Driver.WaitFor(delegate { return Shows(view, "127.0.0.1     " + Driver.Root + "\\song one.mp3", "127.0.0.1     " + Driver.Root + "\\song two.txt"); }, 20, "the results");
+            foreach (string t in Texts(view))
+                StringAssert.Contains("\\song ", t);
+            Click(view, "127.0.0.1     " + Driver.Root + "\\song one.mp3", MouseButtons.Left, "FileExplore_MouseDoubleClick");
+            Driver.WaitForFile("song one(0).mp3", System.Text.Encoding.UTF8.GetBytes("song one.mp3"));
+        }
+
+        [Test]
+        public void Job09_ARequestIsListedAndTheFileOfferedInAnswerDownloads()
+        {
+            WaitForOnline(0);
+            ListBox info = Driver.Get<ListBox>("infoBox");
+            Driver.UI(delegate { Driver.Get<TextBox>("sendText").Text = "歌曲"; return 0; });
+            Driver.Call("sendButton_Click", null, EventArgs.Empty);
+            Driver.WaitFor(delegate { return info.Items.Contains("127.0.0.1\t请求资源:歌曲"); }, 10, "the request");
+            Client().GetLanUserSearch().SendCanShareFiles("127.0.0.1", new string[] { Path.Combine(Driver.RootSlash, "c.txt") });
+            string offer = "127.0.0.1\t愿意共享: " + Driver.Root + "\\c.txt";
+            Driver.WaitFor(delegate { return info.Items.Contains(offer); }, 10, "the offer");
+            Driver.UI(delegate { info.SelectedItem = offer; return 0; });
+            Driver.Call("infoBox_MouseDoubleClick", info, null);
+            Driver.WaitForFile("c(0).txt", System.Text.Encoding.UTF8.GetBytes("c.txt"));
+        }
+
+        [Test]
+        public void Job10_ASentFileIsConfirmedAndDownloaded()
+        {
+            Client().GetLanUserSearch().CanIncetProtocol("127.0.0.1", "CanIncept/127.0.0.1/0/" + Driver.Root + "\\d.txt/");
+            Form box = null;
+            Driver.WaitFor(delegate
+            {
+                foreach (Form f in Application.OpenForms)
+                    if (f.Text == "信息传递提示")
+                        box = f;
+                return box != null;
+            }, 10, "the confirmation");
+            box.Invoke((MethodInvoker)delegate
+            {
+                foreach (Control c in box.Controls)
+                    if (c is Button && (c.Text == "Yes" || c.Text == "是"))
+                        ((Button)c).PerformClick();
+            });
+            Driver.WaitForFile("d(0).txt", System.Text.Encoding.UTF8.GetBytes("d.txt"));
+        }
+
+        [Test]
+        public void Job11_HelpHandsTheHelpPageToTheViewer()
+        {
+            string viewer = Path.Combine(Path.GetDirectoryName(Driver.RootSlash), "viewer.sh");
+            File.WriteAllText(viewer, "#!/bin/sh\necho \"$@\" > \"$0.out\"\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + viewer).WaitForExit();
+            Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", viewer);
+            Driver.Call("主题ToolStripMenuItem_Click", null, EventArgs.Empty);
+            Driver.WaitFor(delegate { return File.Exists(viewer + ".out"); }, 10, "the viewer");
+            StringAssert.Contains("闪电局域网文件共享帮助文档.htm", File.ReadAllText(viewer + ".out"));
+            Assert.IsTrue(File.Exists("闪电局域网文件共享帮助文档.htm"));
+        }
+
+        [Test]
+        public void Job12_TheTrayIconAnimatesAndTheMessageListsClear()
+        {
+            int ico = Driver.Get<int>("ico");
+            Driver.WaitFor(delegate { return Driver.Get<int>("ico") != ico; }, 5, "the next frame");
+            ListBox messages = Driver.Get<ListBox>("fileInfo"), info = Driver.Get<ListBox>("infoBox");
+            Driver.UI(delegate { messages.Items.Add("m"); info.Items.Add("i"); return 0; });
+            Driver.Call("清除消息ToolStripMenuItem_Click", null, EventArgs.Empty);
+            Driver.Call("toolStripMenuItem1_Click", null, EventArgs.Empty);
+            Assert.AreEqual(0, messages.Items.Count + info.Items.Count);
+        }
+
+        [Test]
+        public void Job14_FileServerListsFoldersAnswersSearchesAndChangesItsRoot()
+        {
+            LanUserSearch search = Client().GetLanUserSearch();
+            List<string> answers = new List<string>();
+            LanUserSearch.FileInfoEventHander content = delegate(object sender, EventArgs e) { lock (answers) answers.Add((string)sender); };
+            LanUserSearch.FileInfoEventHander files = delegate(object sender, EventArgs e) { lock (answers) answers.Add(string.Join("/", (string[])sender)); };
+            search.GetContentEvent += content;
+            search.ReceiveMatchFilesInfo += files;
+            try
+            {
+                search.RequestFolderContent(Driver.Root + "\\sub", 901);
+                search.ResourseSearch(new string[] { "SearchFile", "127.0.0.1", "song", "9901" });
+                Driver.WaitFor(delegate { lock (answers) return answers.Count == 2; }, 10, "the answers");
+                CollectionAssert.Contains(answers, "FolderContent/901/" + Driver.Root + "/" + Driver.Root + "\\sub/b.txt?0.00MB/");
+                string found = answers.Find(delegate(string a) { return a.StartsWith("IHaveFiles/127.0.0.1/song/9901/"); });
+                StringAssert.Contains("/" + Driver.Root + "\\song one.mp3/", found);
+                StringAssert.Contains("/" + Driver.Root + "\\song two.txt/", found);
+
+                string other = Path.Combine(Path.GetDirectoryName(Driver.RootSlash), "other");
+                Directory.CreateDirectory(other);
+                File.WriteAllText(Path.Combine(other, "o.txt"), "o");
+                other = other.Replace('/', '\\');
+                answers.Clear();
+                search.ChangeInitPath(other);
+                Driver.WaitFor(delegate { return (string)Driver.Get(search, "initPath") == other; }, 10, "HasChangeInitPath");
+                Thread.Sleep(500);
+                search.RequestFolderContent(other, 902);
+                Driver.WaitFor(delegate { lock (answers) return answers.Count == 1; }, 10, "the new root's listing");
+                Assert.AreEqual("FolderContent/902/" + other + "/" + other + "/o.txt?0.00MB/", answers[0]);
+            }
+            finally
+            {
+                search.GetContentEvent -= content;
+                search.ReceiveMatchFilesInfo -= files;
+                search.ChangeInitPath(Driver.Root);
+                Thread.Sleep(1000);
+            }
+        }
+
+        [Test]
+        public void Rules_DownloadNamesParentFoldersAndTheShareBoundary()
+        {
+            string a = Driver.Root + "\\a.txt";
+            Assert.AreEqual(Driver.Root + "\\a(0).txt", Client().SetFileName(a));
+            File.WriteAllText(Path.Combine(Driver.RootSlash, "a(0).txt"), "");
+            Assert.AreEqual(Driver.Root + "\\a(1).txt", Client().SetFileName(a));
+            File.WriteAllText(Path.Combine(Driver.RootSlash, "v.1.txt"), "");
+            Assert.AreEqual(Driver.Root + "\\v.1(0).txt", Client().SetFileName(Driver.Root + "\\v.1.txt"));
+            Assert.AreEqual(Driver.Root + "\\new\\deeper\\f.txt", Client().CreateFileName("new\\deeper\\f.txt", true));
+            Assert.IsTrue(Directory.Exists(Path.Combine(Driver.RootSlash, "new/deeper")));
+
+            ServerInfo peer = new ServerInfo();
+            Client().Parse("FolderInfo/\\r/\\r\\s\\t/", peer);
+            Assert.AreEqual("\\r\\s", peer.ParentPath);
+            Client().Parse("FolderInfo/D:\\/D:\\s/", peer);
+            Assert.AreEqual("D:\\", peer.ParentPath);
+
+            Server server = Driver.Get<Server>("server");
+            System.Reflection.MethodInfo inside = typeof(Server).GetMethod("IsInsideShare", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            Assert.IsTrue((bool)inside.Invoke(server, new object[] { Driver.Root + "\\sub\\b.txt" }));
+            Assert.IsFalse((bool)inside.Invoke(server, new object[] { Driver.Root + "\\..\\other" }));
+            Assert.IsFalse((bool)inside.Invoke(server, new object[] { Driver.Root + "x\\a.txt" }));
+            Assert.IsFalse((bool)inside.Invoke(server, new object[] { "\\etc\\hostname" }));
+        }
+    }
+}
