@@ -264,7 +264,7 @@ namespace FileShare
 					case "WillSendFolderFile":
 						serverInfo.FileLength=Int64.Parse(tokens[3]);
 						serverInfo.Write=new FileStream(CreateFileName(tokens[2].Substring(tokens[1].Length+1,tokens[2].Length-tokens[1].Length-1),true),FileMode.Create);
-						string[] temp2=serverInfo.Write.Name.Split('\\');
+						string[] temp2=serverInfo.Write.Name.Split('\\','/');
 						serverInfo.Name=temp2[temp2.Length-1];
 						listBox.Items.Add("开始下载文件:"+serverInfo.Name);
 						SendData(serverInfo,"WriteReady/");

@@ -15,6 +15,7 @@ namespace SNSButton
 		{
 			button=new Button();
 			button.Dock=DockStyle.Fill;
+			button.Font=new Font("宋体",8F);   //21像素高的按钮放得下的字号
 			button.Margin=new Padding(0);
 			this.Margin=new Padding(0);
 			this.Size=new Size(105,21);

@@ -32,8 +32,9 @@ namespace SNShare.Tests
             ui.SetApartmentState(ApartmentState.STA);
             ui.IsBackground = true;
             ui.Start();
-            while (Form == null || !Form.IsHandleCreated)
+            for (int i = 0; i < 300 && (Form == null || !Form.IsHandleCreated); i++)
                 Thread.Sleep(100);
+            Assert.IsTrue(Form != null && Form.IsHandleCreated, "the main window starts");
         }
 
         public static void WaitFor(Func<bool> done, int seconds, string what)

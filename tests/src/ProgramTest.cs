@@ -221,6 +221,7 @@ namespace SNShare.Tests.Running
             Driver.Call("downloadToolStripMenuItem_Click", null, EventArgs.Empty);
             Driver.WaitForFile("dir/x(0).bin", x);
             Driver.WaitForFile("dir/deep/y(0).bin", y);
+            Assert.Contains("y(0).bin下载完毕!", Driver.Get<ListBox>("fileInfo").Items);
             AssertNothingSpins();
         }
 

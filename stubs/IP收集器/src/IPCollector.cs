@@ -29,7 +29,7 @@ namespace IPCollector
 				if(text[i]!="")
 					row[i].Text=text[i];
 				row[i].Location=new Point(12+(i%2)*80,12+(i/2)*28);
-				row[i].Size=new Size(i%2==0&&i<8?76:150,21);
+				row[i].Size=new Size(i%2==0&&i<8?76:150,23);
 				Controls.Add(row[i]);
 			}
 			save.Click+=new EventHandler(save_Click);
