@@ -80,14 +80,18 @@ namespace SNShare.Tests.Running
 
         private static void Click(ListView view, string start, MouseButtons button, string handler)
         {
-            Rectangle r = Driver.UI(delegate
+            Point p = Point.Empty;
+            Driver.WaitFor(delegate
             {
                 foreach (ListViewItem item in view.Items)
                     if (item.Text.StartsWith(start))
-                        return item.Bounds;
-                return Rectangle.Empty;
-            });
-            Driver.Call(handler, view, new MouseEventArgs(button, 2, r.X + 3, r.Y + 3, 0));
+                    {
+                        p = new Point(item.Bounds.X + 3, item.Bounds.Y + 3);
+                        return view.GetItemAt(p.X, p.Y) == item;
+                    }
+                return false;
+            }, 10, start + " in its place");
+            Driver.Call(handler, view, new MouseEventArgs(button, 2, p.X, p.Y, 0));
         }
 
         private static ListView Connect()
