@@ -47,6 +47,10 @@ namespace SNShare.Tests.Running
             search.GetContentEvent += content;
             Driver.WaitFor(delegate { search.RequestFolderContent(Driver.Root, 900); Thread.Sleep(400); return listing.Contains("~dir/"); }, 30, "FileServer.exe");
             search.GetContentEvent -= content;
+            // The start scan sends to every address of 127.0.0.0/16, all of them this machine
+            // here: the tests begin once that flood is over, so that no datagram of theirs is lost.
+            Driver.WaitFor(delegate { return Driver.Get(search, "updateThread") != null; }, 10, "the start scan");
+            Assert.IsTrue(((Thread)Driver.Get(search, "updateThread")).Join(90000), "the start scan ends");
         }
 
         private static RNSClient Client()
