@@ -38,7 +38,6 @@ namespace SNShare
         private ListViewItem rightlvi = new ListViewItem();
         private ListView rightlv = new ListView();
         private int ico;
-        private Thread rsthread;
         private Hashtable wlanUserTable;
         #endregion
         #region 需要用到的函数定义
@@ -358,13 +357,17 @@ namespace SNShare
                     {
                         if (fileExploreList[i].ID == showInfo.serverInfo.ID)
                         {
-                            fileExploreList[i].listView.Clear();
-                            // At the root, no parent-folder entry is wanted, which is why the flag
-                            // differs here.
-                            if (fileExploreList[i].serverInfo.CurrentPath == fileExploreList[i].serverInfo.Root) //如果是初始路径
-                                rnsClient.AnalyseFolderContent(fileExploreList[i].listView, showInfo.data, true);
-                            else
-                                rnsClient.AnalyseFolderContent(fileExploreList[i].listView, showInfo.data, false);
+                            // The tab may be on screen, so it is refilled on the UI thread.
+                            filePanel.Invoke((MethodInvoker)delegate
+                            {
+                                fileExploreList[i].listView.Clear();
+                                // At the root, no parent-folder entry is wanted, which is why the flag
+                                // differs here.
+                                if (fileExploreList[i].serverInfo.CurrentPath == fileExploreList[i].serverInfo.Root) //如果是初始路径
+                                    rnsClient.AnalyseFolderContent(fileExploreList[i].listView, showInfo.data, true);
+                                else
+                                    rnsClient.AnalyseFolderContent(fileExploreList[i].listView, showInfo.data, false);
+                            });
                             filePanel.Invoke(appendListview, fileExploreList[i].listView);
                             currentUser = fileExploreList[i];
                             break;
@@ -800,11 +803,8 @@ namespace SNShare
                     }
                 }
                 showSearch.data = searchInfo;
-                // The results are filled in on a worker thread; only the view swap above goes
-                // through Invoke.
-                rsthread = new Thread(rnsClient.SetSearchInfo);
-                rsthread.IsBackground = true;
-                rsthread.Start(showSearch);
+                // The tab may be on screen, so the results are filled in on the UI thread too.
+                filePanel.Invoke(new ParameterizedThreadStart(rnsClient.SetSearchInfo), showSearch);
             }
             catch { }
         }

@@ -316,10 +316,12 @@ namespace FileShare
 			try
 			{
 				ShowSearch search=(ShowSearch)obj;
+				search.listView.BeginUpdate();
 				for(int i=4;i<search.data.Length-1;i++)
 				{
 					search.listView.Items.Add(search.data[1]+"     "+search.data[i]);
 				}
+				search.listView.EndUpdate();
 			}
 			catch
 			{

@@ -29,6 +29,9 @@ namespace SNShare.Tests.Running
             File.WriteAllText(Path.Combine(r, "sub/b.txt"), "inner");
             foreach (string name in new string[] { "song one.mp3", "song two.txt", "other.doc", "c.txt", "d.txt" })
                 File.WriteAllText(Path.Combine(r, name), name);
+            Directory.CreateDirectory(Path.Combine(r, "tunes"));
+            for (int i = 1; i <= 300; i++)
+                File.WriteAllText(Path.Combine(r, "tunes/tune " + i.ToString("000") + ".mp3"), "");
             big = Driver.Bytes("big.bin", 3000000);
             mib = Driver.Bytes("mib.bin", 1048576);
             twice = Driver.Bytes("twice.bin", 70000);
@@ -96,6 +99,19 @@ namespace SNShare.Tests.Running
                 return false;
             }, 10, start + " in its place");
             Driver.Call(handler, view, new MouseEventArgs(button, 2, p.X, p.Y, 0));
+        }
+
+        // Paints the window again and again, as a mouse moving over it does.
+        private static System.Windows.Forms.Timer KeepPainting()
+        {
+            return Driver.UI(delegate
+            {
+                System.Windows.Forms.Timer t = new System.Windows.Forms.Timer();
+                t.Interval = 1;
+                t.Tick += delegate { Driver.Form.Refresh(); };
+                t.Start();
+                return t;
+            });
         }
 
         private static ListView Connect()
@@ -185,10 +201,16 @@ namespace SNShare.Tests.Running
         public void Job05_BrowseOpensAFolderGoesUpSwitchesAndClosesTabs()
         {
             ListView view = Connect();
-            Click(view, "sub", MouseButtons.Left, "FileExplore_MouseDoubleClick");
-            Driver.WaitFor(delegate { return Shows(view, "转到上一级目录", "b.txt?"); }, 20, "the subfolder");
-            Click(view, "转到上一级目录", MouseButtons.Left, "FileExplore_MouseDoubleClick");
-            Driver.WaitFor(delegate { return Shows(view, "a.txt?", "sub") && !Shows(view, "转到上一级目录"); }, 20, "the root again");
+            // The shown tab is refilled at each step, while the window paints it.
+            System.Windows.Forms.Timer paint = KeepPainting();
+            for (int i = 0; i < 10; i++)
+            {
+                Click(view, "tunes", MouseButtons.Left, "FileExplore_MouseDoubleClick");
+                Driver.WaitFor(delegate { return Shows(view, "转到上一级目录", "tune 001.mp3?", "tune 300.mp3?"); }, 20, "the subfolder");
+                Click(view, "转到上一级目录", MouseButtons.Left, "FileExplore_MouseDoubleClick");
+                Driver.WaitFor(delegate { return Shows(view, "a.txt?", "sub") && !Shows(view, "转到上一级目录"); }, 20, "the root again");
+            }
+            Driver.UI(delegate { paint.Dispose(); return 0; });
 
             ListView second = Connect();
             List<UserTable> tabs = Tabs();
@@ -250,6 +272,18 @@ namespace SNShare.Tests.Running
                 StringAssert.Contains("\\song ", t);
             Click(view, "127.0.0.1     " + Driver.Root + "\\song one.mp3", MouseButtons.Left, "FileExplore_MouseDoubleClick");
             Driver.WaitForFile("song one(0).mp3", System.Text.Encoding.UTF8.GetBytes("song one.mp3"));
+
+            // 300 results fill the shown tab at once, while the window paints it.
+            System.Windows.Forms.Timer paint = KeepPainting();
+            Driver.UI(delegate { word.Text = "tune"; return 0; });
+            Driver.Call("searchButton_Click", null, EventArgs.Empty);
+            string[] tunes = new string[300];
+            for (int i = 0; i < tunes.Length; i++)
+                tunes[i] = "127.0.0.1     " + Driver.Root + "\\tunes\\tune " + (i + 1).ToString("000") + ".mp3";
+            ListView many = Tabs()[before + 1].listView;
+            Driver.WaitFor(delegate { return Shows(many, tunes); }, 20, "the 300 results");
+            Thread.Sleep(1000);
+            Driver.UI(delegate { paint.Dispose(); return 0; });
         }
 
         [Test]
