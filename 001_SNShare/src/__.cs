@@ -804,7 +804,7 @@ namespace SNShare
                 }
                 showSearch.data = searchInfo;
                 // The tab may be on screen, so the results are filled in on the UI thread too.
-                filePanel.Invoke(new ParameterizedThreadStart(rnsClient.SetSearchInfo), showSearch);
+                filePanel.Invoke((MethodInvoker)delegate { rnsClient.SetSearchInfo(showSearch); });
             }
             catch { }
         }
