@@ -296,6 +296,9 @@ namespace FileServer
 				while(true)
 				{
 					byte[] receiveData = udpClient.Receive(ref ipe);
+					// Only SNShare on this machine talks to its index service; a datagram from elsewhere is dropped.
+					if(!IPAddress.IsLoopback(ipe.Address) && ipe.Address.ToString()!=hostIP)
+						continue;
 					String data = System.Text.Encoding.UTF8.GetString(receiveData,0,receiveData.Length);
 					Parse(data);
 				}
