@@ -90,8 +90,9 @@ namespace FileShare
 				serverInfo.NetStream.BeginRead(serverInfo.Data,0,serverInfo.Data.Length,new AsyncCallback(ReadCallBack),serverInfo);
 
 			}
-			catch
+			catch(Exception ex)
 			{
+				MessageBox.Show(ex.Message);
 			}
 			GC.Collect();
 		}
@@ -137,9 +138,15 @@ namespace FileShare
 							finally
 							{
 								serverInfo.Write.Close();
-								SoundPlayer myPlayer = new SoundPlayer(Properties.Resources.downloadcomplete);
-								myPlayer.Play();
-								listBox.Items.Add(serverInfo.Name+"下载完毕!");
+								try
+								{
+									SoundPlayer myPlayer = new SoundPlayer(Properties.Resources.downloadcomplete);
+									myPlayer.Play();
+									listBox.Invoke((MethodInvoker)delegate{listBox.Items.Add(serverInfo.Name+"下载完毕!");});
+								}
+								catch
+								{
+								}
 								if(!serverInfo.IsFolder)
 								{
 									SendData(serverInfo,"ClientClose/");
@@ -258,7 +265,7 @@ namespace FileShare
 						string[] temp1=tokens[1].Split('\\');
 						serverInfo.Write=new FileStream(CreateFileName(temp1[temp1.Length-1],false),FileMode.Create);
 						serverInfo.Name=temp1[temp1.Length-1];
-						listBox.Items.Add("开始下载文件:"+serverInfo.Name);
+						listBox.Invoke((MethodInvoker)delegate{listBox.Items.Add("开始下载文件:"+serverInfo.Name);});
 						SendData(serverInfo,"FileGoOn/");
 						break;
 					case "WillSendFolderFile":
@@ -266,7 +273,7 @@ namespace FileShare
 						serverInfo.Write=new FileStream(CreateFileName(tokens[2].Substring(tokens[1].Length+1,tokens[2].Length-tokens[1].Length-1),true),FileMode.Create);
 						string[] temp2=serverInfo.Write.Name.Split('\\','/');
 						serverInfo.Name=temp2[temp2.Length-1];
-						listBox.Items.Add("开始下载文件:"+serverInfo.Name);
+						listBox.Invoke((MethodInvoker)delegate{listBox.Items.Add("开始下载文件:"+serverInfo.Name);});
 						SendData(serverInfo,"WriteReady/");
 						break;
 					case "TransferFolderAll":
@@ -349,6 +356,11 @@ namespace FileShare
 				{
 					 dirs=name.Split('\\');
 					 currentpath=initPath;
+					// A name that leads out of the share root, as "..\x" does, is refused.
+					if(!Path.GetFullPath(initPath+'\\'+name).StartsWith(Path.GetFullPath(initPath).TrimEnd('\\','/')+Path.DirectorySeparatorChar))
+					{
+						return "";
+					}
 					for(i=0;i<dirs.Length-1;i++)
 					{
 						 currentpath=currentpath+'\\'+dirs[i];

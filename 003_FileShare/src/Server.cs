@@ -84,13 +84,16 @@ namespace FileShare
 				switch(tokens[0])
 				{
 					case "RequestRootFolderInfo":
-						hashID=folderHashID+1;
-						while(FolderHash.ContainsKey(hashID))
+						lock(FolderHash)
 						{
-							hashID++;
+							hashID=folderHashID+1;
+							while(FolderHash.ContainsKey(hashID))
+							{
+								hashID++;
+							}
+							folderHashID=hashID;
+							FolderHash.Add(hashID,clientInfo);
 						}
-						folderHashID=hashID;
-						FolderHash.Add(hashID,clientInfo);
 						lanUserSearch.RequestFolderContent(initPath,hashID);
 						break;
 					case "RequestFolderInfo":
@@ -98,13 +101,16 @@ namespace FileShare
 						{
 							break;
 						}
-						hashID=folderHashID+1;
-						while(FolderHash.ContainsKey(hashID))
+						lock(FolderHash)
 						{
-							hashID++;
+							hashID=folderHashID+1;
+							while(FolderHash.ContainsKey(hashID))
+							{
+								hashID++;
+							}
+							folderHashID=hashID;
+							FolderHash.Add(hashID,clientInfo);
 						}
-						folderHashID=hashID;
-						FolderHash.Add(hashID,clientInfo);
 						lanUserSearch.RequestFolderContent(tokens[1],hashID);
 						break;
 					case "DownloadFile":
@@ -197,7 +203,10 @@ namespace FileShare
 						tmp=tmp+tokens[i]+'/';
 					}
 					SendData((ClientInfo)FolderHash[theHashID],tmp);
-					FolderHash.Remove(theHashID);
+					lock(FolderHash)
+					{
+						FolderHash.Remove(theHashID);
+					}
 				}
 			}
 			catch
@@ -343,6 +352,7 @@ namespace FileShare
 				ClientInfo clientInfo=(ClientInfo)sendInfo.clientInfo;
 				FileStream read;
 				bool isRead=false;
+				int tries=0;
 				while(!isRead)
 				{
 					try
@@ -425,6 +435,17 @@ namespace FileShare
 					}
 					catch
 					{
+						// A file that cannot be opened is tried five times, a second apart. Then a folder goes on
+						// with its next file; a single download (folderReady is set only in a folder) is closed,
+						// so that the client stops waiting.
+						if(!isRead&&++tries==5)
+						{
+							if(!clientInfo.folderReady.WaitOne(0))
+							{
+								Parse("ClientClose/",clientInfo);
+							}
+							break;
+						}
 						Thread.Sleep(1000);
 					}
 				}
@@ -475,7 +496,7 @@ namespace FileShare
 				for(int i=0;i<filesPath.Length;i++)
 				{
 					fi=new FileInfo(filesPath[i]);
-					if((fi.Attributes&FileAttributes.System)!=FileAttributes.System||(fi.Attributes&FileAttributes.Hidden)!=FileAttributes.Hidden||(fi.Attributes&FileAttributes.Encrypted)!=FileAttributes.Encrypted)
+					if((fi.Attributes&FileAttributes.System)!=FileAttributes.System&&(fi.Attributes&FileAttributes.Hidden)!=FileAttributes.Hidden&&(fi.Attributes&FileAttributes.Encrypted)!=FileAttributes.Encrypted)
 					{
 						clientInfo.folderReady.Reset();
 						SendData(clientInfo,"WillSendFolderFile/"+initPath+'/'+filesPath[i].Replace('/','\\')+'/'+fi.Length.ToString()+'/');
@@ -501,7 +522,7 @@ namespace FileShare
 				for(int i=0;i<dirPath.Length;i++)
 				{
 					fat=File.GetAttributes(dirPath[i]);
-					if((fat&FileAttributes.Hidden)!=FileAttributes.Hidden||(fat&FileAttributes.System)!=FileAttributes.System)
+					if((fat&FileAttributes.Hidden)!=FileAttributes.Hidden&&(fat&FileAttributes.System)!=FileAttributes.System)
 					{
 						SendFolder(dirPath[i],clientInfo);
 					}
@@ -516,6 +537,13 @@ namespace FileShare
 		public void Close()
 		{
 			isExit=true;
+			try
+			{
+				listener.Stop();
+			}
+			catch
+			{
+			}
 			try
 			{
 				serverThread.Abort();
