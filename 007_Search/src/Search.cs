@@ -42,11 +42,19 @@ namespace Search
             {
                 while (!isExit)
                 {
-                    // The list is cleared before the rescan, and nothing locks it against
-                    // SearchFile running at the same time.
-                    filesPathList.Clear();
-
-                    UpdateFilesList(mySharePath);//更新文件列表
+                    // The list is cleared and refilled under its lock, so SearchFile never sees it
+                    // half built. A share that cannot be read is tried again at the next scan.
+                    lock (filesPathList)
+                    {
+                        filesPathList.Clear();
+                        try
+                        {
+                            UpdateFilesList(mySharePath);//更新文件列表
+                        }
+                        catch
+                        {
+                        }
+                    }
                     // Waits updateTimes milliseconds between scans; the default 1800000 is half an
                     // hour.
                     System.Threading.Thread.Sleep(updateTimes);
@@ -73,6 +81,7 @@ namespace Search
             filesPathList = new List<FileStruct>();
             sw = new StreamWriter(Path.Combine(Path.GetTempPath(), "test.txt"));
             filesUpdateTime = new Thread(UpdateFiles);//文件更新线程
+            filesUpdateTime.IsBackground = true;
             filesUpdateTime.Start();
         }
         public void fileExit()
@@ -144,25 +153,28 @@ namespace Search
         {
 			// The returned list is reused and cleared on each search, so callers holding an
 			// earlier result see it change.
-			matchFiles.Clear();
-            for (int i = 0; i < filesPathList.Count; i++)
+            lock (filesPathList)
             {
-                if (Compare(msg, filesPathList[i].fileName))
+                matchFiles.Clear();
+                for (int i = 0; i < filesPathList.Count; i++)
                 {
-                    FileInfo temp = new FileInfo(filesPathList[i].path);//获取属性
-                    if (((temp.Attributes & FileAttributes.System) != FileAttributes.System)
-                        || ((temp.Attributes & FileAttributes.Hidden) != FileAttributes.Hidden)
-                        || ((temp.Attributes & FileAttributes.Encrypted) != FileAttributes.Encrypted))
+                    if (Compare(msg, filesPathList[i].fileName))
                     {
-                        matchFileInfo.fileName = filesPathList[i].path;//通过路径获取文件名
-                        // Every entry added here is the same MatchFileInfo object, and the same
-                        // MatchingResult object is assigned to it each time.
-                        matchFileInfo.matchingResult = matchingResult;
-                        matchFiles.Add(matchFileInfo);
+                        FileInfo temp = new FileInfo(filesPathList[i].path);//获取属性
+                        if (((temp.Attributes & FileAttributes.System) != FileAttributes.System)
+                            && ((temp.Attributes & FileAttributes.Hidden) != FileAttributes.Hidden)
+                            && ((temp.Attributes & FileAttributes.Encrypted) != FileAttributes.Encrypted))
+                        {
+                            matchFileInfo.fileName = filesPathList[i].path;//通过路径获取文件名
+                            // Every entry added here is the same MatchFileInfo object, and the same
+                            // MatchingResult object is assigned to it each time.
+                            matchFileInfo.matchingResult = matchingResult;
+                            matchFiles.Add(matchFileInfo);
+                        }
                     }
                 }
+                return matchFiles;
             }
-            return matchFiles;
         }
 
         /// <summary>
@@ -200,7 +212,7 @@ namespace Search
                 {
                     FileAttributes attributes = File.GetAttributes(s1);
                     if (((attributes & FileAttributes.Hidden) != FileAttributes.Hidden)
-                        || ((attributes & FileAttributes.System) != FileAttributes.System))
+                        && ((attributes & FileAttributes.System) != FileAttributes.System))
                     { UpdateFilesList(s1); }//目录文件夹路径进行递归
                 }
                 catch
