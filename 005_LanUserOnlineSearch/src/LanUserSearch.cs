@@ -77,8 +77,8 @@ namespace LanUserOnlineSearch
 			}
 		}
 		//-----------------------------------------------------------------------------
-		//常规正则用于匹配IP地址
-		private string pattent = @"^([1-9]|([1-9][0-9])|(1[0-9]{2})|(2[0-2][0-3]))(\.([0-9]|([1-9][0-9])|(1[0-9]{2})|(2[0-5]{2}))){2}\.([1-9]|([1-9][0-9])|(1[0-9]{2})|(2[0-5][0-4]))$";            
+		//常规正则用于匹配IP地址: 首段1-223, 中间两段0-255, 末段1-254
+		private string pattent = @"^([1-9]|([1-9][0-9])|(1[0-9]{2})|(2[01][0-9])|(22[0-3]))(\.([0-9]|([1-9][0-9])|(1[0-9]{2})|(2[0-4][0-9])|(25[0-5]))){2}\.([1-9]|([1-9][0-9])|(1[0-9]{2})|(2[0-4][0-9])|(25[0-4]))$";            
 		private Regex re;
 
 		private System.ComponentModel.IContainer components;
@@ -111,7 +111,7 @@ namespace LanUserOnlineSearch
 			this.udpClient = new UdpClient(port);        //创建接受所用的客户端
 			this.ips = this.hostIP.Split('.');
 			this.tree = new TreeDelegate(Tree);
-			this.userHash = new Hashtable();
+			this.userHash = Hashtable.Synchronized(new Hashtable());
 			this.GetMatchFilesInfo += new LanUserSearch.FileInfoEventHander(LanUserSearch_GetMatchFilesInfo);
 			this.receiveThread = new Thread(new ThreadStart(this.Receive));                      //创建线程
 			this.receiveThread.IsBackground = true;
@@ -122,7 +122,7 @@ namespace LanUserOnlineSearch
 			this.timeThread.IsBackground = true;
 			this.timeThread.Start();
 			//----------------
-			this.wlanUserTable = new Hashtable();
+			this.wlanUserTable = Hashtable.Synchronized(new Hashtable());
 		}
 		//----------------------------------------------------------------------------------
 		//treeView代理函数
@@ -215,7 +215,7 @@ namespace LanUserOnlineSearch
 				string data ;
 				data = "IsOnline/"+this.hostIP+'/'+this.hostName+'/'+showName.ToString()+'/';
 				userHash.Clear();
-				this.treeView.Nodes[0].Nodes.Clear();
+				this.treeView.Invoke((MethodInvoker)delegate{this.treeView.Nodes[0].Nodes.Clear();});
 				for(int i = int.Parse(ips[2]);i<=255;i++)   //循环发送
 				{
 					ipBodyP = ipHead + i.ToString()+'.';
@@ -305,7 +305,7 @@ namespace LanUserOnlineSearch
 				string ipBody;
 				data = "LanIsOnline/"+this.hostIP+'/'+this.hostName+'/'+this.showName.ToString()+'/';
 				this.wlanUserTable.Clear();
-				this.treeView.Nodes[1].Nodes.Clear();
+				this.treeView.Invoke((MethodInvoker)delegate{this.treeView.Nodes[1].Nodes.Clear();});
 				for(int i = int.Parse(ipStart[2]);i<=int.Parse(ipEnd[2]);i++)   //循环发送
 				{
 					ipBody = head + i.ToString() +'.';
@@ -554,12 +554,19 @@ namespace LanUserOnlineSearch
 		
 		//-------------------------------------------------------- 
 	
-		//用于关闭守护线程，和关闭接收端口
+		//用于关闭守护线程，和关闭接收、发送端口
 		public void Close()
 		{
 			try
 			{
 				udpClient.Close();
+			}
+			catch
+			{
+			}
+			try
+			{
+				client.Close();
 			}
 			catch
 			{
