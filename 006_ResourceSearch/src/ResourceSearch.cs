@@ -56,6 +56,13 @@ namespace ResourceSearch
             catch
             {
             }
+            try
+            {
+                sendClient.Close();
+            }
+            catch
+            {
+            }
         }
 
         /// <summary>
@@ -275,21 +282,25 @@ namespace ResourceSearch
             {
                 string[] expectationData = msg.Split(',');  // 分割文件数据 
                 int matchLength = int.Parse(expectationData[1]);
-                int featureExpectation = (int)(((float)matchLength / searchLength) * 10); // 特征期望
+                int featureExpectation = searchLength == 0 ? 0 : (int)(((float)matchLength / searchLength) * 10); // 特征期望，空的搜索字符串为0
 
                 float expectation = featureExpectation + float.Parse(expectationData[2]);  // 总期望
 
-                // 封装得到的文件数据
-                receiveFilesInfo.file = expectationData[0];
-                receiveFilesInfo.IP = IP;
-                receiveFilesInfo.expectation = expectation;
-                string[] asd = expectationData[0].Split('\\', '/');
-                string aaa = IP.ToString();
-                string[] bcd = aaa.Split('.');
-                msg = MsgFormat(asd[asd.Length - 1], bcd, expectation);  // 用于前台显示的信息
+                // 各回应在各自的线程中解析，共用的结果对象及集合在锁内填写
+                lock (filesInfoList)
+                {
+                    // 封装得到的文件数据
+                    receiveFilesInfo.file = expectationData[0];
+                    receiveFilesInfo.IP = IP;
+                    receiveFilesInfo.expectation = expectation;
+                    string[] asd = expectationData[0].Split('\\', '/');
+                    string aaa = IP.ToString();
+                    string[] bcd = aaa.Split('.');
+                    msg = MsgFormat(asd[asd.Length - 1], bcd, expectation);  // 用于前台显示的信息
 
-                receiveFilesInfo.msg = msg;
-                filesInfoList.Add(receiveFilesInfo);  // 封装好的文件数据添加至集合
+                    receiveFilesInfo.msg = msg;
+                    filesInfoList.Add(receiveFilesInfo);  // 封装好的文件数据添加至集合
+                }
             }
             catch
             {
@@ -310,7 +321,10 @@ namespace ResourceSearch
         /// </summary>
         public void InitFilesInfoList()
         {
-            filesInfoList.Clear();
+            lock (filesInfoList)
+            {
+                filesInfoList.Clear();
+            }
         }
 
         /// <summary>
