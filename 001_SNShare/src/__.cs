@@ -344,6 +344,13 @@ namespace SNShare
         /// </summary>
         public void rnsClient_ReceiveFolderInfo(Object sender, EventArgs e)
         {
+            // The folder info arrives on the client's worker thread; the tabs, their list and their
+            // views are handled on the UI thread.
+            if (InvokeRequired)
+            {
+                Invoke(new RNSClient.ClientEventHander(rnsClient_ReceiveFolderInfo), sender, e);
+                return;
+            }
             try
             {
                 ShowFolderInfo showInfo = (ShowFolderInfo)sender;
@@ -357,17 +364,13 @@ namespace SNShare
                     {
                         if (fileExploreList[i].ID == showInfo.serverInfo.ID)
                         {
-                            // The tab may be on screen, so it is refilled on the UI thread.
-                            filePanel.Invoke((MethodInvoker)delegate
-                            {
-                                fileExploreList[i].listView.Clear();
-                                // At the root, no parent-folder entry is wanted, which is why the flag
-                                // differs here.
-                                if (fileExploreList[i].serverInfo.CurrentPath == fileExploreList[i].serverInfo.Root) //如果是初始路径
-                                    rnsClient.AnalyseFolderContent(fileExploreList[i].listView, showInfo.data, true);
-                                else
-                                    rnsClient.AnalyseFolderContent(fileExploreList[i].listView, showInfo.data, false);
-                            });
+                            fileExploreList[i].listView.Clear();
+                            // At the root, no parent-folder entry is wanted, which is why the flag
+                            // differs here.
+                            if (fileExploreList[i].serverInfo.CurrentPath == fileExploreList[i].serverInfo.Root) //如果是初始路径
+                                rnsClient.AnalyseFolderContent(fileExploreList[i].listView, showInfo.data, true);
+                            else
+                                rnsClient.AnalyseFolderContent(fileExploreList[i].listView, showInfo.data, false);
                             filePanel.Invoke(appendListview, fileExploreList[i].listView);
                             currentUser = fileExploreList[i];
                             break;
@@ -459,11 +462,12 @@ namespace SNShare
                                 fileExploreList[k].button.Location = new Point(x, y);
                             }
                             // The peer is told first, then the stream and socket are closed, each
-                            // in its own try so one failure does not skip the other.
+                            // in its own try so one failure does not skip the other. A search tab
+                            // has no connection.
                             rnsClient.SendData(fileExploreList[i].serverInfo, "ClientClose/");
-                            fileExploreList[i].serverInfo.IsExit = true;
                             try
                             {
+                                fileExploreList[i].serverInfo.IsExit = true;
                                 fileExploreList[i].serverInfo.NetStream.Close();
                             }
                             catch { }
@@ -481,8 +485,9 @@ namespace SNShare
                             filePanel.Controls.Clear();
                             fileExploreList.RemoveAt(i);
                             // When the visible tab is closed, the newest remaining tab is shown in
-                            // its place.
+                            // its place and becomes the current one.
                             filePanel.Controls.Add(fileExploreList[fileExploreList.Count - 1].listView);
+                            currentUser = fileExploreList[fileExploreList.Count - 1];
                             break;
                         }
                     }
@@ -543,7 +548,7 @@ namespace SNShare
             catch { }
         }
         /// <summary>
-        /// Runs on the UI thread through Invoke, since tab buttons are created on worker threads.
+        /// Runs on the UI thread, through Invoke from ShowFileExplore.
         /// </summary>
         private void AppendButton(SButton sbutton)
         {
@@ -853,7 +858,7 @@ namespace SNShare
                 string[] infoMessage = (string[])sender;
                 // Entries are "ip<TAB>label", and infoBox_MouseDoubleClick splits on the tab to
                 // recover the IP.
-                infoBox.Items.Add(infoMessage[1] + '\t' + "请求资源:" + infoMessage[2]);
+                infoBox.Invoke((MethodInvoker)delegate { infoBox.Items.Add(infoMessage[1] + '\t' + "请求资源:" + infoMessage[2]); });
             }
             catch { }
         }
@@ -903,7 +908,7 @@ namespace SNShare
             try
             {
                 string[] msgInfo = (string[])sender;
-                infoBox.Items.Add(msgInfo[1] + '\t' + "愿意共享: " + msgInfo[2]);
+                infoBox.Invoke((MethodInvoker)delegate { infoBox.Items.Add(msgInfo[1] + '\t' + "愿意共享: " + msgInfo[2]); });
             }
             catch { }
         }
@@ -943,8 +948,8 @@ namespace SNShare
             try
             {
                 // Each line is "a/b/key": the key is listed and "a/b" is kept as its value for
-                // LanIsOnline. A duplicate key makes Hashtable.Add throw, which stops loading the
-                // rest of the file.
+                // LanIsOnline. A line with fewer fields, or a key that is already there, is passed
+                // over, and the rest of the file is still loaded.
                 StreamReader sr = new StreamReader("IP分布\\" + province.SelectedItem.ToString() + ".txt");
                 IPArea.Items.Clear();
                 wlanUserTable.Clear();
@@ -952,8 +957,12 @@ namespace SNShare
                 {
                     string message = sr.ReadLine();
                     string[] start = message.Split('/');
-                    IPArea.Items.Add(start[2]);
-                    wlanUserTable.Add(start[2],start[0]+'/'+start[1]);
+                    try
+                    {
+                        wlanUserTable.Add(start[2],start[0]+'/'+start[1]);
+                        IPArea.Items.Add(start[2]);
+                    }
+                    catch { }
                 }
                 sr.Close();
             }
