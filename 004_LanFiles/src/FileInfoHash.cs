@@ -131,9 +131,9 @@ namespace LanFiles
                 this.CreateFilesInfo(this.initPath);
                 this.finished = true;
                 this.Times(dateTime);
-                // With no subscriber the delegate is null and the call throws. The outer catch
-                // then ends the method, and the index file is not written.
-                this.updateTimes(this.Times(dateTime), new System.EventArgs());
+                // With no subscriber there is nobody to tell, and the index file is still written.
+                if (this.updateTimes != null)
+                    this.updateTimes(this.Times(dateTime), new System.EventArgs());
                 System.IO.StreamWriter streamWriter2 = new System.IO.StreamWriter("f:\\fileinfohash.txt");
                 { 
                     string text1; string text2 = "";
@@ -190,7 +190,7 @@ namespace LanFiles
                 foreach (string text2 in System.IO.Directory.GetFiles(text1))
                 {
                     this.fi = new System.IO.FileInfo(text2);
-                    if (((this.fi.Attributes & System.IO.FileAttributes.System) != System.IO.FileAttributes.System) || ((this.fi.Attributes & System.IO.FileAttributes.Hidden) != System.IO.FileAttributes.Hidden) || ((this.fi.Attributes & System.IO.FileAttributes.Encrypted) != System.IO.FileAttributes.Encrypted))
+                    if (((this.fi.Attributes & System.IO.FileAttributes.System) != System.IO.FileAttributes.System) && ((this.fi.Attributes & System.IO.FileAttributes.Hidden) != System.IO.FileAttributes.Hidden) && ((this.fi.Attributes & System.IO.FileAttributes.Encrypted) != System.IO.FileAttributes.Encrypted))
                     {
                         textArray1 = text2.Split(new char[] { '\\', '/' });
                         this.length = ((double)this.fi.Length) / M;
@@ -207,7 +207,7 @@ namespace LanFiles
                 foreach (string text3 in System.IO.Directory.GetDirectories(text1))
                 {
                     this.fat = System.IO.File.GetAttributes(text3);
-                    if (((this.fat & System.IO.FileAttributes.Hidden) != System.IO.FileAttributes.Hidden) || ((this.fat & System.IO.FileAttributes.System) != System.IO.FileAttributes.System))
+                    if (((this.fat & System.IO.FileAttributes.Hidden) != System.IO.FileAttributes.Hidden) && ((this.fat & System.IO.FileAttributes.System) != System.IO.FileAttributes.System))
                     {
                         string[] textArray2 = text3.Split(new char[] { '\\', '/' });
                         // Appends "~name/" for each subfolder, before recursing into it.
@@ -256,10 +256,10 @@ namespace LanFiles
                         }
                     }
 
-                    // The shortest phrase kept is 4/5 of the word count, rounded down. For
-                    // example, 5 words give phrases of 5 and 4 words, and 2 words give lengths 2
-                    // and 1.
-                    int num4 = (num3 * 4) / 5;
+                    // The shortest phrase kept is 4/5 of the word count, rounded down, and at least
+                    // one word. For example, 5 words give phrases of 5 and 4 words, and 2 words give
+                    // lengths 2 and 1.
+                    int num4 = System.Math.Max((num3 * 4) / 5, 1);
             
                     // num1 is the phrase length, counting down. num2 is each start position that
                     // still fits, from 0 to num3 - num1.
@@ -411,8 +411,10 @@ namespace LanFiles
                 string text1 = System.DateTime.Now.TimeOfDay.ToString();
                 textArray3 = text1.Split(new char[] { '.' })[0].Split(new char[] { ':' });
                 // Elapsed whole seconds. For example, 10:00:05 to 10:01:02 gives 57. Only the time
-                // of day is compared, so a scan that crosses midnight yields a negative value.
+                // of day is compared, so a scan that crosses midnight adds a day.
                 num1 = ((((Int64.Parse(textArray3[0]) - Int64.Parse(textArray1[0])) * 60L) * 60L) + ((Int64.Parse(textArray3[1]) - Int64.Parse(textArray1[1])) * 60L)) + (Int64.Parse(textArray3[2]) - Int64.Parse(textArray1[2]));
+                if (num1 < 0L)
+                    num1 += 86400L;
             }
             catch
             {
