@@ -28,6 +28,8 @@ namespace SNShare.Tests
 
         public static void Start()
         {
+            // As under a debugger on .NET, a control touched from a thread other than its own throws.
+            Control.CheckForIllegalCrossThreadCalls = true;
             Thread ui = new Thread(delegate() { Form = new 闪电(); Application.Run(Form); });
             ui.SetApartmentState(ApartmentState.STA);
             ui.IsBackground = true;

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using LanFiles;
 using NUnit.Framework;
@@ -39,9 +41,15 @@ namespace SNShare.Tests.Running
         }
 
         [Test]
-        public void Search_ASixtyPercentShareOfTheWordMatchesCaseIgnored()
+        public void Search_ASixtyPercentShareOfTheWordMatchesCaseIgnoredHiddenLeftOutWhileRescanning()
         {
-            Search.Search search = new Search.Search(Folder("xxabcdeyy.txt", "xxabcdyy.txt", "My SONG.mp3"));
+            // Mono marks a name that starts with '.' hidden.
+            string folder = Folder("xxabcdeyy.txt", "xxabcdyy.txt", "My SONG.mp3", ".song.mp3");
+            Directory.CreateDirectory(Path.Combine(folder, ".box"));
+            File.WriteAllText(Path.Combine(folder, ".box/song.mp3"), "");
+            for (int i = 0; i < 200; i++)
+                File.WriteAllText(Path.Combine(folder, "tune " + i + ".mp3"), "");
+            Search.Search search = new Search.Search(folder);
             try
             {
                 List<MatchFileInfo> found = null;
@@ -54,6 +62,28 @@ namespace SNShare.Tests.Running
                 found = search.SearchFile("song");
                 Assert.AreEqual(1, found.Count);
                 Assert.AreEqual(4f / 7, found[0].matchingResult.contrastPercent, 1e-6);
+
+                // A search never sees the list half built by a rescan.
+                search.UpdateTimes = 0;
+                Thread rescan = new Thread(search.UpdateFiles);
+                rescan.IsBackground = true;
+                rescan.Start();
+                for (int i = 0; i < 50; i++)
+                    Assert.AreEqual(200, search.SearchFile("tune").Count);
+            }
+            finally
+            {
+                search.isExit = true;
+                search.filesUpdateTime.Abort();
+                search.fileExit();
+            }
+
+            // A share that cannot be read does not end the rescans.
+            search = new Search.Search(folder + "-missing");
+            try
+            {
+                Thread.Sleep(500);
+                Assert.IsTrue(search.filesUpdateTime.IsAlive);
             }
             finally
             {
@@ -94,6 +124,24 @@ namespace SNShare.Tests.Running
                 Assert.AreEqual(0, search.GetFilesInfo().Count);
                 search.EnforceHaveFiles("HaveFiles;127.0.0.1;2;x\\so.txt,1,0.25;".Split(';'));
                 Assert.AreEqual(5.25f, search.GetFilesInfo()[0].expectation);
+
+                // Answers that arrive together, each parsed on a thread of its own, are all kept whole.
+                search.InitFilesInfoList();
+                using (UdpClient peer = new UdpClient())
+                    for (int i = 0; i < 20; i++)
+                    {
+                        string answer = "HaveFiles;127.0.0.1;2;";
+                        for (int j = 0; j < 200; j++)
+                            answer += "x\\f" + i + "-" + j + ".txt,1,0.5;";
+                        byte[] b = Encoding.UTF8.GetBytes(answer);
+                        peer.Send(b, b.Length, "127.0.0.1", 6199);
+                    }
+                for (int i = 0; i < 100 && search.GetFilesInfo().Count < 4000; i++)
+                    Thread.Sleep(100);
+                Thread.Sleep(200);
+                Assert.AreEqual(4000, search.GetFilesInfo().Count);
+                foreach (ReceiveFilesInfo info in search.GetFilesInfo())
+                    StringAssert.StartsWith(info.file.Substring(2) + " ", info.msg);
             }
             finally
             {

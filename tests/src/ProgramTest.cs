@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using FileShare;
@@ -212,13 +214,27 @@ namespace SNShare.Tests.Running
             }
             Driver.UI(delegate { paint.Dispose(); return 0; });
 
-            ListView second = Connect();
+            // From the eighth tab on, the buttons share the strip evenly; the eighth is shown.
+            while (Tabs().Count < 8)
+                Connect();
             List<UserTable> tabs = Tabs();
-            Driver.Call("button_Click", tabs[tabs.Count - 2].button.button, EventArgs.Empty);
-            Assert.AreSame(view, Driver.UI(delegate { return Driver.Get<Panel>("filePanel").Controls[0]; }));
-            Driver.Call("button_MouseDown", tabs[tabs.Count - 1].button.button, new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0));
-            Assert.AreEqual(tabs.Count - 1, Tabs().Count);
-            Assert.IsFalse(Tabs().Exists(delegate(UserTable t) { return t.listView == second; }));
+            Panel panel = Driver.Get<Panel>("filePanel");
+            Assert.AreSame(tabs[7].listView, Driver.UI(delegate { return panel.Controls[0]; }));
+            Assert.AreEqual(new Rectangle(92 * 7, 0, 92, 21), Driver.UI(delegate { return tabs[7].button.Bounds; }));
+
+            // Closing the shown tab shows the newest remaining one, and browsing goes on there.
+            Driver.Call("button_MouseDown", tabs[7].button.button, new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0));
+            Assert.AreSame(tabs[6].listView, Driver.UI(delegate { return panel.Controls[0]; }));
+            Click(tabs[6].listView, "tunes", MouseButtons.Left, "FileExplore_MouseDoubleClick");
+            Driver.WaitFor(delegate { return Shows(tabs[6].listView, "tune 001.mp3?"); }, 20, "the subfolder in the tab shown now");
+
+            // A tab's button shows it again; closing the tabs behind it leaves it shown.
+            int first = tabs.FindIndex(delegate(UserTable t) { return t.listView == view; });
+            Driver.Call("button_Click", tabs[first].button.button, EventArgs.Empty);
+            for (int i = 6; i > first; i--)
+                Driver.Call("button_MouseDown", tabs[i].button.button, new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0));
+            Assert.AreEqual(first + 1, Tabs().Count);
+            Assert.AreSame(view, Driver.UI(delegate { return panel.Controls[0]; }));
         }
 
         [Test]
@@ -232,7 +248,7 @@ namespace SNShare.Tests.Running
         }
 
         [Test]
-        public void Job06_AFileOfExactlyOneMiBAndAFileDownloadedTwiceArriveWhole()
+        public void Job06_AFileOfExactlyOneMiBAndAFileDownloadedTwiceArriveWholeAndALockedFileIsGivenUp()
         {
             Download("mib.bin");
             Driver.WaitForFile("mib(0).bin", mib);
@@ -241,6 +257,23 @@ namespace SNShare.Tests.Running
             Download("twice.bin");
             Driver.WaitForFile("twice(1).bin", twice);
             AssertNothingSpins();
+
+            // A file that the server cannot open is tried for a while, then its connection is closed.
+            string locked = Path.Combine(Driver.RootSlash, "locked.txt");
+            File.WriteAllText(locked, "locked");
+            using (new FileStream(locked, FileMode.Open, FileAccess.ReadWrite, System.IO.FileShare.None))
+            using (TcpClient peer = new TcpClient("127.0.0.1", 6197))
+            {
+                NetworkStream stream = peer.GetStream();
+                stream.ReadTimeout = 20000;
+                byte[] request = Encoding.UTF8.GetBytes("DownloadFile/" + Driver.Root + "\\locked.txt/");
+                stream.Write(request, 0, request.Length);
+                string answers = "";
+                byte[] b = new byte[4096];
+                for (int n; (n = stream.Read(b, 0, b.Length)) > 0; )
+                    answers += Encoding.UTF8.GetString(b, 0, n);
+                StringAssert.Contains("WillSendFile/" + Driver.Root + "\\locked.txt/6/", answers);
+            }
         }
 
         [Test]
@@ -284,6 +317,11 @@ namespace SNShare.Tests.Running
             Driver.WaitFor(delegate { return Shows(many, tunes); }, 20, "the 300 results");
             Thread.Sleep(1000);
             Driver.UI(delegate { paint.Dispose(); return 0; });
+
+            // Closing the shown search tab removes it and shows the newest remaining tab.
+            Driver.Call("button_MouseDown", Tabs()[before + 1].button.button, new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0));
+            Assert.AreEqual(before + 1, Tabs().Count);
+            Assert.AreSame(view, Driver.UI(delegate { return Driver.Get<Panel>("filePanel").Controls[0]; }));
         }
 
         [Test]
@@ -305,22 +343,32 @@ namespace SNShare.Tests.Running
         [Test]
         public void Job10_ASentFileIsConfirmedAndDownloaded()
         {
-            Client().GetLanUserSearch().CanIncetProtocol("127.0.0.1", "CanIncept/127.0.0.1/0/" + Driver.Root + "\\d.txt/");
-            Form box = null;
-            Driver.WaitFor(delegate
+            // Mono's modal box, shown on the listener's thread, enables and disables the main
+            // window from there; the cross-thread check is off while it is open.
+            Control.CheckForIllegalCrossThreadCalls = false;
+            try
             {
-                foreach (Form f in Application.OpenForms)
-                    if (f.Text == "信息传递提示")
-                        box = f;
-                return box != null;
-            }, 10, "the confirmation");
-            box.Invoke((MethodInvoker)delegate
+                Client().GetLanUserSearch().CanIncetProtocol("127.0.0.1", "CanIncept/127.0.0.1/0/" + Driver.Root + "\\d.txt/");
+                Form box = null;
+                Driver.WaitFor(delegate
+                {
+                    foreach (Form f in Application.OpenForms)
+                        if (f.Text == "信息传递提示")
+                            box = f;
+                    return box != null;
+                }, 10, "the confirmation");
+                box.Invoke((MethodInvoker)delegate
+                {
+                    foreach (Control c in box.Controls)
+                        if (c is Button && (c.Text == "Yes" || c.Text == "是"))
+                            ((Button)c).PerformClick();
+                });
+                Driver.WaitForFile("d(0).txt", System.Text.Encoding.UTF8.GetBytes("d.txt"));
+            }
+            finally
             {
-                foreach (Control c in box.Controls)
-                    if (c is Button && (c.Text == "Yes" || c.Text == "是"))
-                        ((Button)c).PerformClick();
-            });
-            Driver.WaitForFile("d(0).txt", System.Text.Encoding.UTF8.GetBytes("d.txt"));
+                Control.CheckForIllegalCrossThreadCalls = true;
+            }
         }
 
         [Test]
@@ -357,8 +405,21 @@ namespace SNShare.Tests.Running
             LanUserSearch.FileInfoEventHander files = delegate(object sender, EventArgs e) { lock (answers) answers.Add(string.Join("/", (string[])sender)); };
             search.GetContentEvent += content;
             search.ReceiveMatchFilesInfo += files;
+            string other = Path.Combine(Path.GetDirectoryName(Driver.RootSlash), "other");
+            Directory.CreateDirectory(other);
+            File.WriteAllText(Path.Combine(other, "o.txt"), "o");
+            other = other.Replace('/', '\\');
             try
             {
+                // A change of root sent from another address is dropped: the next listing still
+                // comes from the share root.
+                System.Diagnostics.Process.Start("ip", "addr add 192.0.2.1/32 dev lo").WaitForExit();
+                using (UdpClient stranger = new UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Parse("192.0.2.1"), 0)))
+                {
+                    byte[] change = Encoding.UTF8.GetBytes("ChangInitPath/" + other + "/");
+                    stranger.Send(change, change.Length, "127.0.0.1", 6207);
+                }
+                Thread.Sleep(500);
                 search.RequestFolderContent(Driver.Root + "\\sub", 901);
                 search.ResourseSearch(new string[] { "SearchFile", "127.0.0.1", "song", "9901" });
                 Driver.WaitFor(delegate { lock (answers) return answers.Count == 2; }, 10, "the answers");
@@ -367,10 +428,6 @@ namespace SNShare.Tests.Running
                 StringAssert.Contains("/" + Driver.Root + "\\song one.mp3/", found);
                 StringAssert.Contains("/" + Driver.Root + "\\song two.txt/", found);
 
-                string other = Path.Combine(Path.GetDirectoryName(Driver.RootSlash), "other");
-                Directory.CreateDirectory(other);
-                File.WriteAllText(Path.Combine(other, "o.txt"), "o");
-                other = other.Replace('/', '\\');
                 answers.Clear();
                 search.ChangeInitPath(other);
                 Driver.WaitFor(delegate { return (string)Driver.Get(search, "initPath") == other; }, 10, "HasChangeInitPath");
@@ -389,7 +446,7 @@ namespace SNShare.Tests.Running
         }
 
         [Test]
-        public void Rules_DownloadNamesParentFoldersAndTheShareBoundary()
+        public void Rules_DownloadNamesParentFoldersTheShareBoundariesAndAddresses()
         {
             string a = Driver.Root + "\\a.txt";
             Assert.AreEqual(Driver.Root + "\\a(0).txt", Client().SetFileName(a));
@@ -405,6 +462,13 @@ namespace SNShare.Tests.Running
             Assert.AreEqual("\\r\\s", peer.ParentPath);
             Client().Parse("FolderInfo/D:\\/D:\\s/", peer);
             Assert.AreEqual("D:\\", peer.ParentPath);
+            // A folder file whose name leads out of the own share root is not written.
+            string outside = "escape-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Client().Parse("WillSendFolderFile/\\s/\\s\\..\\" + outside + "\\f.txt/1/", peer);
+            Assert.IsFalse(Directory.Exists(Path.Combine(Path.GetDirectoryName(Driver.RootSlash), outside)));
+
+            Assert.IsTrue(Client().GetLanUserSearch().IsIP("204.209.250.219"));
+            Assert.IsFalse(Client().GetLanUserSearch().IsIP("10.0.256.1"));
 
             Server server = Driver.Get<Server>("server");
             System.Reflection.MethodInfo inside = typeof(Server).GetMethod("IsInsideShare", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
