@@ -252,6 +252,8 @@ namespace SNShare
                     string clickItem = listItem.Text;
                     string[] items = clickItem.Split('?');
                     TcpClient client = new TcpClient(AddressFamily.InterNetwork);
+                    // The requests below go through their own connections, so this socket is released.
+                    client.Close();
                     // Tile views browse a peer's folder; List views hold search results (see
                     // CreateFileExplore).
                     if (clickView.View == View.Tile)
@@ -609,6 +611,8 @@ namespace SNShare
                 string item = rightlvi.Text;
                 string[] items = item.Split('?');
                 TcpClient client = new TcpClient(AddressFamily.InterNetwork);
+                // The requests below go through their own connections, so this socket is released.
+                client.Close();
                 if (rightlv.View == View.Tile)
                 {
                     items[0] = currentUser.serverInfo.CurrentPath + '\\' +items[0];
@@ -761,6 +765,16 @@ namespace SNShare
         {
             try
             {
+                // The dropped tab's peer is told, and its stream and socket are closed, as when
+                // its button is right-clicked.
+                rnsClient.SendData(fileExploreList[n].serverInfo, "ClientClose/");
+                try
+                {
+                    fileExploreList[n].serverInfo.IsExit = true;
+                    fileExploreList[n].serverInfo.NetStream.Close();
+                    fileExploreList[n].serverInfo.Client.Close();
+                }
+                catch { }
                 fileExploreList.RemoveAt(n);
                 fileStatePanel.Controls.RemoveAt(n);
                 for (int i = n + 1; i < fileExploreList.Count; i++)
