@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using System.IO;
 using System.Threading;
 using System.Text;
-using System.Runtime.CompilerServices;
 using LanFiles;
 
 namespace FileServer
@@ -32,8 +31,6 @@ namespace FileServer
 		private UdpClient client;
 		private UdpClient udpClient;
 		private Thread fileThread;
-		private FileEventHander pathChangeHandler;
-		private FileEventHander hashUpdateHandler;
 		private bool canUpdate;
 		private long timeCount;
 		private bool timeCanCount;
@@ -77,26 +74,8 @@ namespace FileServer
 			this.Load += new System.EventHandler(this.FileServer_Load);
 			this.ResumeLayout(false);
 		}
-		public event FileEventHander PathChange{
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			add{
-				this.pathChangeHandler =(FileEventHander)System.Delegate.Combine(this.pathChangeHandler,value);
-			}
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove{
-				this.pathChangeHandler = (FileEventHander)System.Delegate.Remove(this.pathChangeHandler,value);
-			}
-		}
-		public event FileEventHander HashUpdate{
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			add{
-				this.hashUpdateHandler =(FileEventHander)System.Delegate.Combine(this.hashUpdateHandler,value);
-			}
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove{
-				this.hashUpdateHandler = (FileEventHander)System.Delegate.Remove(this.hashUpdateHandler,value);
-			}
-		}
+		public event FileEventHander PathChange;
+		public event FileEventHander HashUpdate;
 
 		public FileServer()
 		{
@@ -164,8 +143,7 @@ namespace FileServer
 		public void ChangeInitPath(string path){
 			try{
 				this.initPath = path;
-				System.EventArgs ea = new EventArgs();
-				pathChangeHandler(this, ea);
+				PathChange(this, new EventArgs());
 			}catch{
 			}
 		}
@@ -207,8 +185,7 @@ namespace FileServer
 					case "HostRunning":
 						if(!this.canUpdate){
 							this.canUpdate = true;
-							System.EventArgs ea = new EventArgs();
-							hashUpdateHandler(this,ea);
+							HashUpdate(this,new EventArgs());
 						}
 						break;
 					case "ChangInitPath":

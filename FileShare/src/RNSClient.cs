@@ -9,7 +9,6 @@ using System.Net.Sockets;
 using System.IO;
 using System.Threading;
 using System.Media;
-using System.Runtime.CompilerServices;
 using LanUserOnlineSearch;
 
 namespace FileShare
@@ -23,20 +22,7 @@ namespace FileShare
 		private const long M=1048576;
 
 		private string initPath=null;
-		public event ClientEventHander ReceiveFolderInfo
-		{
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			add
-			{
-				c+=value;
-			}
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove
-			{
-				c-=value;
-			}
-		}
-		private ClientEventHander c;
+		public event ClientEventHander ReceiveFolderInfo;
 		private ListBox listBox;
 		private const char Flag='~';
 		private System.ComponentModel.IContainer components=null;
@@ -257,7 +243,7 @@ namespace FileShare
 						ShowFolderInfo showFolderInfo=new ShowFolderInfo();
 						showFolderInfo.data=tokens;
 						showFolderInfo.serverInfo=serverInfo;
-						c(showFolderInfo,new EventArgs());
+						ReceiveFolderInfo(showFolderInfo,new EventArgs());
 						break;
 					case "WillSendFile":
 						serverInfo.FileLength=Int64.Parse(tokens[2]);

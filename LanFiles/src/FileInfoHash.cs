@@ -25,7 +25,6 @@ namespace LanFiles
         private System.IO.FileAttributes fat;
         private bool finished = false;
         private System.Globalization.NumberFormatInfo numberFormatInfo;
-        private FileEventHander updateTimes;
         private double length;
         private string files = "";
         private string initPath = "e:\\";
@@ -38,21 +37,7 @@ namespace LanFiles
         /// </summary>
         private const double M = (1024.0 * 1024.0);
         private System.ComponentModel.IContainer components;
-        public event FileEventHander UpdateTimes
-        {
-            // Synchronized locks on the instance, so concurrent subscribe and unsubscribe calls do
-            // not lose handlers.
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-            add
-            {
-                this.updateTimes += value;
-            }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-            remove
-            {
-                this.updateTimes -= value;
-            }
-        }
+        public event FileEventHander UpdateTimes;
         public bool Finished
         {
             get
@@ -132,8 +117,8 @@ namespace LanFiles
                 this.finished = true;
                 this.Times(dateTime);
                 // With no subscriber there is nobody to tell, and the index file is still written.
-                if (this.updateTimes != null)
-                    this.updateTimes(this.Times(dateTime), new System.EventArgs());
+                if (this.UpdateTimes != null)
+                    this.UpdateTimes(this.Times(dateTime), new System.EventArgs());
                 System.IO.StreamWriter streamWriter2 = new System.IO.StreamWriter("f:\\fileinfohash.txt");
                 { 
                     string text1; string text2 = "";
