@@ -119,37 +119,37 @@ namespace LanFiles
                 // With no subscriber there is nobody to tell, and the index file is still written.
                 if (this.UpdateTimes != null)
                     this.UpdateTimes(this.Times(dateTime), new System.EventArgs());
-                System.IO.StreamWriter streamWriter2 = new System.IO.StreamWriter("f:\\fileinfohash.txt");
+                System.IO.StreamWriter writer = new System.IO.StreamWriter("f:\\fileinfohash.txt");
                 { 
-                    string text1; string text2 = "";
-                    string[] textArray4;
-                    int index8;
+                    string value; string paths = "";
+                    string[] names;
+                    int i;
                     // Each output line is a key, a tab, and every resolvable file written as
                     // "folder\name/".
-                    foreach (System.Collections.DictionaryEntry entry2 in this.resouseHash)
+                    foreach (System.Collections.DictionaryEntry entry in this.resouseHash)
                     {
-                        text1 = entry2.Value.ToString();
-                        text2 = "";
-                        textArray4 = text1.Split(new char[] { '/' });
-                        index8 = 0;
-                        while (index8 < textArray4.Length)
+                        value = entry.Value.ToString();
+                        paths = "";
+                        names = value.Split(new char[] { '/' });
+                        i = 0;
+                        while (i < names.Length)
                         {
-                            if (this.filePathHash.ContainsKey(textArray4[index8]))
+                            if (this.filePathHash.ContainsKey(names[i]))
                             {
                                 try
                                 {
-                                    text2 = text2 + this.pathHash[this.filePathHash[textArray4[index8]]].ToString() + '\\' + textArray4[index8] + '/';
+                                    paths = paths + this.pathHash[this.filePathHash[names[i]]].ToString() + '\\' + names[i] + '/';
                                 }
                                 catch
                                 {
                                 }
                             }
-                            index8++;
+                            i++;
                         }
-                        streamWriter2.WriteLine(entry2.Key.ToString() + '\t' + text2);
+                        writer.WriteLine(entry.Key.ToString() + '\t' + paths);
                     }
                 }
-                streamWriter2.Close();
+                writer.Close();
             }
             catch
             {
@@ -159,46 +159,46 @@ namespace LanFiles
         {
             try
             {
-                string text1 = (string)obj;
+                string path = (string)obj;
                 // Add throws if this path is already indexed. The outer catch then skips the whole
                 // folder.
-                this.fileInfoHash.Add(text1, "");
+                this.fileInfoHash.Add(path, "");
                 // Skips ids already taken, so every folder gets a distinct id in pathHash.
                 while (this.pathHash.ContainsKey(this.pathID))
                 {
                     this.pathID++;
                 }
-                int num1 = this.pathID;
-                this.pathHash.Add(num1, text1);
-                string[] textArray1;
+                int id = this.pathID;
+                this.pathHash.Add(id, path);
+                string[] parts;
 
-                foreach (string text2 in System.IO.Directory.GetFiles(text1))
+                foreach (string file in System.IO.Directory.GetFiles(path))
                 {
-                    this.fi = new System.IO.FileInfo(text2);
+                    this.fi = new System.IO.FileInfo(file);
                     if (((this.fi.Attributes & System.IO.FileAttributes.System) != System.IO.FileAttributes.System) && ((this.fi.Attributes & System.IO.FileAttributes.Hidden) != System.IO.FileAttributes.Hidden) && ((this.fi.Attributes & System.IO.FileAttributes.Encrypted) != System.IO.FileAttributes.Encrypted))
                     {
-                        textArray1 = text2.Split(new char[] { '\\', '/' });
-                        this.length = ((double)this.fi.Length) / M;
+                        parts = file.Split(new char[] { '\\', '/' });
+                        this.length = this.fi.Length / M;
                         // Appends "name?sizeMB/", for example "a.txt?1.50MB/". The name is
                         // lower-cased and trimmed, matching the keys used in CreateMatchString.
-                        this.fileInfoHash[text1] = this.fileInfoHash[text1] + textArray1[textArray1.Length - 1].ToLower().Trim() + '?' + this.length.ToString("N", this.numberFormatInfo) + "MB" + '/';
-                        this.CreateMatchString(textArray1[textArray1.Length - 1].ToLower().Trim(), num1);
+                        this.fileInfoHash[path] = this.fileInfoHash[path] + parts[parts.Length - 1].ToLower().Trim() + '?' + this.length.ToString("N", this.numberFormatInfo) + "MB" + '/';
+                        this.CreateMatchString(parts[parts.Length - 1].ToLower().Trim(), id);
                     }
                 }
 
                 // Moves the counter past this folder's id before subfolders claim theirs.
                 this.pathID++;
                 System.GC.Collect();
-                foreach (string text3 in System.IO.Directory.GetDirectories(text1))
+                foreach (string dir in System.IO.Directory.GetDirectories(path))
                 {
-                    this.fat = System.IO.File.GetAttributes(text3);
+                    this.fat = System.IO.File.GetAttributes(dir);
                     if (((this.fat & System.IO.FileAttributes.Hidden) != System.IO.FileAttributes.Hidden) && ((this.fat & System.IO.FileAttributes.System) != System.IO.FileAttributes.System))
                     {
-                        string[] textArray2 = text3.Split(new char[] { '\\', '/' });
+                        string[] dirParts = dir.Split(new char[] { '\\', '/' });
                         // Appends "~name/" for each subfolder, before recursing into it.
-                        this.fileInfoHash[text1] = this.fileInfoHash[text1] + Flag.ToString() + textArray2[textArray2.Length - 1] + '/';
+                        this.fileInfoHash[path] = this.fileInfoHash[path] + Flag.ToString() + dirParts[dirParts.Length - 1] + '/';
                         // Folder keys keep the '\' form in which clients ask for them.
-                        this.CreateFilesInfo(text3.Replace('/', '\\'));
+                        this.CreateFilesInfo(dir.Replace('/', '\\'));
                         // Each subfolder adds a 30 ms pause, so scan time grows with the folder
                         // count.
                         System.Threading.Thread.Sleep(30);
@@ -216,60 +216,61 @@ namespace LanFiles
             {
                 // Only the text before the first '.' is used, split into space-separated words.
                 // For example, "my song.v2.mp3" gives "my" and "song".
-                string[] textArray1 = fileName.Split(new char[] { '.' })[0].Split(new char[] { ' ' });
-                string text1 = "";
-                if (textArray1.Length > 1)
+                string[] words = fileName.Split(new char[] { '.' })[0].Split(new char[] { ' ' });
+                string phrase = "";
+                if (words.Length > 1)
                 {
-                    int num3 = 0;
-                    string[] textArray2 = new string[textArray1.Length];
-                    int num1;
-                    for (num1 = 0; num1 < textArray1.Length; num1++)
+                    int count = 0;
+                    string[] nonEmpty = new string[words.Length];
+                    int i;
+                    for (i = 0; i < words.Length; i++)
                     {
-                        if (textArray1[num1] != "")
+                        if (words[i] != "")
                         {
-                            if (!this.resouseHash.ContainsKey(textArray1[num1]))
+                            if (!this.resouseHash.ContainsKey(words[i]))
                             {
-                                this.resouseHash.Add(textArray1[num1], fileName);
+                                this.resouseHash.Add(words[i], fileName);
                             }
                             else
                             {
-                                this.resouseHash[textArray1[num1]] = this.resouseHash[textArray1[num1]] + "/" + fileName;
+                                this.resouseHash[words[i]] = this.resouseHash[words[i]] + "/" + fileName;
                             }
                             // Empty words from repeated spaces are dropped. Phrases are built from
-                            // this compacted array, and only its first num3 slots are filled.
-                            textArray2[num3++] = textArray1[num1];
+                            // this compacted array, and only its first count slots are filled.
+                            nonEmpty[count++] = words[i];
                         }
                     }
 
                     // The shortest phrase kept is 4/5 of the word count, rounded down, and at least
                     // one word. For example, 5 words give phrases of 5 and 4 words, and 2 words give
                     // lengths 2 and 1.
-                    int num4 = System.Math.Max((num3 * 4) / 5, 1);
+                    int minLength = System.Math.Max((count * 4) / 5, 1);
             
-                    // num1 is the phrase length, counting down. num2 is each start position that
-                    // still fits, from 0 to num3 - num1.
-                    for (num1 = num3; num1 >= num4; num1--)
+                    // length is the phrase length, counting down. start is each start position that
+                    // still fits, from 0 to count - length.
+                    int length;
+                    for (length = count; length >= minLength; length--)
                     {
-                        int num2;
-                        for (num2 = 0; num2 <= (num3 - num1); num2++)
+                        int start;
+                        for (start = 0; start <= (count - length); start++)
                         {
-                            text1 = "";
-                            int num5;
-                            for (num5 = num2; num5 < ((num2 + num1) - 1); num5++)
+                            phrase = "";
+                            int k;
+                            for (k = start; k < ((start + length) - 1); k++)
                             {
-                                text1 = text1 + textArray2[num5] + ' ';
+                                phrase = phrase + nonEmpty[k] + ' ';
                             }
 
                             // The last word is appended without a trailing space, so phrase keys
                             // have single internal spaces.
-                            text1 = text1 + textArray2[num2 + (num1 - 1)];
-                            if (!this.resouseHash.ContainsKey(text1.Trim()))
+                            phrase = phrase + nonEmpty[start + (length - 1)];
+                            if (!this.resouseHash.ContainsKey(phrase.Trim()))
                             {
-                                this.resouseHash.Add(text1.Trim(), fileName);
+                                this.resouseHash.Add(phrase.Trim(), fileName);
                             }
                             else
                             {
-                                this.resouseHash[text1.Trim()] = this.resouseHash[text1.Trim()] + "/" + fileName;
+                                this.resouseHash[phrase.Trim()] = this.resouseHash[phrase.Trim()] + "/" + fileName;
                             }
                         }
                     }
@@ -278,38 +279,38 @@ namespace LanFiles
                 {
                     // An empty first part, as in ".profile", throws here. The outer catch then
                     // skips the filePathHash entry for that file.
-                    char[] chArray1 = textArray1[0].ToCharArray(0, 1);
+                    char[] first = words[0].ToCharArray(0, 1);
                     // A single word starting with a-z becomes one key. Any other single word is
                     // split into substrings instead.
-                    if ((chArray1[0] >= 'a') && (chArray1[0] <= 'z'))
+                    if ((first[0] >= 'a') && (first[0] <= 'z'))
                     {
-                        if (!this.resouseHash.ContainsKey(textArray1[0]))
+                        if (!this.resouseHash.ContainsKey(words[0]))
                         {
-                            this.resouseHash.Add(textArray1[0], fileName);
+                            this.resouseHash.Add(words[0], fileName);
                         }
                         else
                         {
-                            this.resouseHash[textArray1[0]] = this.resouseHash[textArray1[0]] + "/" + fileName;
+                            this.resouseHash[words[0]] = this.resouseHash[words[0]] + "/" + fileName;
                         }
                     }
                     else
                     {
-                        int num1;
+                        int length;
                         // Substring lengths run from the full length down to 3/5 of it, rounded
                         // down. For example, length 5 gives substrings of lengths 5, 4 and 3, at
                         // every start position.
-                        for (num1 = textArray1[0].Length; num1 >= ((textArray1[0].Length * 3) / 5); num1--)
+                        for (length = words[0].Length; length >= ((words[0].Length * 3) / 5); length--)
                         {
-                            int num2;
-                            for (num2 = 0; num2 <= (textArray1[0].Length - num1); num2++)
+                            int start;
+                            for (start = 0; start <= (words[0].Length - length); start++)
                             {
-                                if (!this.resouseHash.ContainsKey(textArray1[0].Substring(num2, num1).Trim()))
+                                if (!this.resouseHash.ContainsKey(words[0].Substring(start, length).Trim()))
                                 {
-                                    this.resouseHash.Add(textArray1[0].Substring(num2, num1).Trim(), fileName);
+                                    this.resouseHash.Add(words[0].Substring(start, length).Trim(), fileName);
                                 }
                                 else
                                 {
-                                    this.resouseHash[textArray1[0].Substring(num2, num1).Trim()] = this.resouseHash[textArray1[0].Substring(num2, num1).Trim()] + "/" + fileName;
+                                    this.resouseHash[words[0].Substring(start, length).Trim()] = this.resouseHash[words[0].Substring(start, length).Trim()] + "/" + fileName;
                                 }
                             }
                         }
@@ -339,32 +340,32 @@ namespace LanFiles
         /// </summary>
         public string GetFileInfoByKey(string key)
         {
-            string text2;
-            string[] textArray1;
-            string text1;
+            string value;
+            string[] names;
+            string paths;
             try
             {
-                text1 = "";
+                paths = "";
                 if (this.resouseHash.ContainsKey(key))
                 {
-                    text2 = this.resouseHash[key].ToString();
-                    textArray1 = text2.Split(new char[] { '/' });
-                    int num1 = 0;
-                    while (num1 < textArray1.Length)
+                    value = this.resouseHash[key].ToString();
+                    names = value.Split(new char[] { '/' });
+                    int i = 0;
+                    while (i < names.Length)
                     {
-                        if (this.filePathHash.ContainsKey(textArray1[num1]))
+                        if (this.filePathHash.ContainsKey(names[i]))
                         {
                             try
                             {
-                                text1 = text1 + this.pathHash[this.filePathHash[textArray1[num1]]].ToString() + '\\' + textArray1[num1] + '/';
+                                paths = paths + this.pathHash[this.filePathHash[names[i]]].ToString() + '\\' + names[i] + '/';
                             }
                             catch
                             {
                             }
                         }
-                        num1++;
+                        i++;
                     }
-                    return text1;
+                    return paths;
                 }
             }
             catch
@@ -386,27 +387,26 @@ namespace LanFiles
         }
         public long Times(System.DateTime dt)
         {
-            string[] textArray1, textArray3;
-            long num1;
+            string[] start, now;
+            long seconds;
             try
             {
                 // Fractional seconds are cut off, and hours, minutes and seconds are taken from
                 // the time of day.
-                textArray1 = dt.TimeOfDay.ToString().Split(new char[] { '.' })[0].Split(new char[] { ':' });
-                string text1 = System.DateTime.Now.TimeOfDay.ToString();
-                textArray3 = text1.Split(new char[] { '.' })[0].Split(new char[] { ':' });
+                start = dt.TimeOfDay.ToString().Split(new char[] { '.' })[0].Split(new char[] { ':' });
+                now = System.DateTime.Now.TimeOfDay.ToString().Split(new char[] { '.' })[0].Split(new char[] { ':' });
                 // Elapsed whole seconds. For example, 10:00:05 to 10:01:02 gives 57. Only the time
                 // of day is compared, so a scan that crosses midnight adds a day.
-                num1 = ((((Int64.Parse(textArray3[0]) - Int64.Parse(textArray1[0])) * 60L) * 60L) + ((Int64.Parse(textArray3[1]) - Int64.Parse(textArray1[1])) * 60L)) + (Int64.Parse(textArray3[2]) - Int64.Parse(textArray1[2]));
-                if (num1 < 0L)
-                    num1 += 86400L;
+                seconds = ((((Int64.Parse(now[0]) - Int64.Parse(start[0])) * 60L) * 60L) + ((Int64.Parse(now[1]) - Int64.Parse(start[1])) * 60L)) + (Int64.Parse(now[2]) - Int64.Parse(start[2]));
+                if (seconds < 0L)
+                    seconds += 86400L;
             }
             catch
             {
                 // 3000 is returned when parsing fails.
                 return 3000L;
             }
-            return num1;
+            return seconds;
         }
         protected override void Dispose(bool disposing)
         {
