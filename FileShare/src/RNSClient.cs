@@ -89,9 +89,8 @@ namespace FileShare
 				ServerInfo serverInfo=(ServerInfo)ar.AsyncState;
 				int bytes=serverInfo.NetStream.EndRead(ar);
 
-				string FILE="";
-				FILE=System.Text.Encoding.UTF8.GetString(serverInfo.Data,0,9);
-				string[] data=FILE.Split('/');
+				string head=System.Text.Encoding.UTF8.GetString(serverInfo.Data,0,9);
+				string[] data=head.Split('/');
 				if(data[0]=="FILE")
 				{
 					try

@@ -349,7 +349,7 @@ namespace FileShare
 			try
 			{
 				SendInfo sendInfo=(SendInfo)obj;
-				ClientInfo clientInfo=(ClientInfo)sendInfo.clientInfo;
+				ClientInfo clientInfo=sendInfo.clientInfo;
 				FileStream read;
 				bool isRead=false;
 				int tries=0;
@@ -367,13 +367,13 @@ namespace FileShare
 						}
 		
 						int fileSize=(int)(read.Length/M);
-						bool isEvent=true;
+						bool isEven=true;
 						if((read.Length%M)!=0)
 						{
-							isEvent=false;
+							isEven=false;
 						}
 						clientInfo.fileReady.WaitOne();
-						if(isEvent)
+						if(isEven)
 						{
 							for(int i=0;i<4;i++)
 							{

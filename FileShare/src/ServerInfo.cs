@@ -241,7 +241,7 @@ namespace FileShare
 
 
 	}
-	public struct IncetInfo
+	public struct InceptInfo
 	{
 		public ClientInfo clientInfo;
 		public string[] data;

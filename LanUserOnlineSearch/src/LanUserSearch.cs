@@ -78,7 +78,7 @@ namespace LanUserOnlineSearch
 		}
 		//-----------------------------------------------------------------------------
 		//常规正则用于匹配IP地址: 首段1-223, 中间两段0-255, 末段1-254
-		private string pattent = @"^([1-9]|([1-9][0-9])|(1[0-9]{2})|(2[01][0-9])|(22[0-3]))(\.([0-9]|([1-9][0-9])|(1[0-9]{2})|(2[0-4][0-9])|(25[0-5]))){2}\.([1-9]|([1-9][0-9])|(1[0-9]{2})|(2[0-4][0-9])|(25[0-4]))$";            
+		private string pattern = @"^([1-9]|([1-9][0-9])|(1[0-9]{2})|(2[01][0-9])|(22[0-3]))(\.([0-9]|([1-9][0-9])|(1[0-9]{2})|(2[0-4][0-9])|(25[0-5]))){2}\.([1-9]|([1-9][0-9])|(1[0-9]{2})|(2[0-4][0-9])|(25[0-4]))$";            
 		private Regex re;
 
 		private System.ComponentModel.IContainer components;
@@ -378,7 +378,7 @@ namespace LanUserOnlineSearch
 		}
 
 		//发送对方请求下载我的文件
-		public void CanIncetProtocol( string ip , string msg  )
+		public void CanInceptProtocol( string ip , string msg  )
 		{
 			this.Send( ip , msg );
 		}
@@ -636,7 +636,7 @@ namespace LanUserOnlineSearch
 		//用于判断抓捕的是不是IP地址
 		public bool IsIP(string ip)     
 		{
-			re = new Regex(pattent,RegexOptions.IgnoreCase|RegexOptions.Compiled);
+			re = new Regex(pattern,RegexOptions.IgnoreCase|RegexOptions.Compiled);
 			try
 			{
 				if(re.IsMatch(ip))

@@ -112,8 +112,7 @@ namespace ResourceSearch
 
                     Thread ParseThread = new Thread(new ParameterizedThreadStart(Parse)); // 创建线程解析接收信息
 
-                    object o = inMsg;
-                    ParseThread.Start(o);  // 启动线程
+                    ParseThread.Start(inMsg);  // 启动线程
                 }
             }
             catch
@@ -293,10 +292,9 @@ namespace ResourceSearch
                     receiveFilesInfo.file = expectationData[0];
                     receiveFilesInfo.IP = IP;
                     receiveFilesInfo.expectation = expectation;
-                    string[] asd = expectationData[0].Split('\\', '/');
-                    string aaa = IP.ToString();
-                    string[] bcd = aaa.Split('.');
-                    msg = MsgFormat(asd[asd.Length - 1], bcd, expectation);  // 用于前台显示的信息
+                    string[] names = expectationData[0].Split('\\', '/');
+                    string[] ips = IP.ToString().Split('.');
+                    msg = MsgFormat(names[names.Length - 1], ips, expectation);  // 用于前台显示的信息
 
                     receiveFilesInfo.msg = msg;
                     filesInfoList.Add(receiveFilesInfo);  // 封装好的文件数据添加至集合

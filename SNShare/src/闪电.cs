@@ -76,16 +76,16 @@ namespace SNShare
             try
             {
                 StreamReader sr1 = new StreamReader("shandianrundsadfsaf.dll");
-                string acotr="";
+                string marker="";
                 try
                 {
-                    acotr = sr1.ReadLine();
+                    marker = sr1.ReadLine();
                 }
                 catch { }
                 sr1.Close();
                 // The marker is overwritten after the first launch, so the auto-run registration
                 // happens only once.
-                if(acotr=="AUTORUN")
+                if(marker=="AUTORUN")
                 {
                     AutoStart.ProcessAutoRun("FileServer.exe");
                     StreamWriter sw=new StreamWriter("shandianrundsadfsaf.dll");
@@ -190,14 +190,14 @@ namespace SNShare
                                 {
                                     sendMessage += "0/";
                                     sendMessage = sendMessage + fileDialog.FileName.Replace('/', '\\')+'/';
-                                    rnsClient.GetLanUserSearch().CanIncetProtocol(usersView.SelectedNode.Parent.Text, sendMessage);
+                                    rnsClient.GetLanUserSearch().CanInceptProtocol(usersView.SelectedNode.Parent.Text, sendMessage);
                                 }
                             }
                             else if (folderDialog.ShowDialog() == DialogResult.OK)   //传递文件夹
                             {
                                 sendMessage += "1/";
                                 sendMessage = sendMessage + folderDialog.SelectedPath.Replace('/', '\\')+'/';
-                                rnsClient.GetLanUserSearch().CanIncetProtocol(usersView.SelectedNode.Parent.Text, sendMessage);
+                                rnsClient.GetLanUserSearch().CanInceptProtocol(usersView.SelectedNode.Parent.Text, sendMessage);
                             }
                         }
                     }
@@ -292,8 +292,8 @@ namespace SNShare
                         {
                             // Search entries are "ip     path" with five spaces between; splitting
                             // into at most 2 parts keeps spaces inside the path.
-                            string[] getstring=new String[1]{"     "};
-                            string[] split=clickItem.Split(getstring,2, StringSplitOptions.RemoveEmptyEntries);;
+                            string[] separator=new String[1]{"     "};
+                            string[] split=clickItem.Split(separator,2, StringSplitOptions.RemoveEmptyEntries);
                             SubmitInfo sunInfo = new SubmitInfo();
                             sunInfo.ip = split[0];
                             sunInfo.msg = "DownloadFile/" + split[1] + '/';
@@ -643,8 +643,8 @@ namespace SNShare
                 }
                 else
                 {
-                    string[] getstring = new String[1] { "     " };
-                    string[] split = item.Split(getstring, 2, StringSplitOptions.RemoveEmptyEntries);
+                    string[] separator = new String[1] { "     " };
+                    string[] split = item.Split(separator, 2, StringSplitOptions.RemoveEmptyEntries);
                     SubmitInfo sunInfo = new SubmitInfo();
                     sunInfo.ip = split[0];
                     sunInfo.msg = "DownloadFile/" + split[1] + '/';
@@ -836,9 +836,9 @@ namespace SNShare
                 // The two built-in combo entries are placeholders, not search words.
                 if (s!="" && s!="欢迎使用闪电搜索..." && s!="清空搜索列表......")
                 {
-                    ShowFolderInfo shoFodlerInfo = new ShowFolderInfo();
-                    shoFodlerInfo.searchKey=s;
-                    int id=CreateUserTable(shoFodlerInfo,true);
+                    ShowFolderInfo showFolderInfo = new ShowFolderInfo();
+                    showFolderInfo.searchKey=s;
+                    int id=CreateUserTable(showFolderInfo,true);
                     // The key is lowercased before searching.
                     rnsClient.GetLanUserSearch().SearchFile(s.ToLower(),id);
                 }
@@ -1004,11 +1004,11 @@ namespace SNShare
         {
             try
             {
-                 ProcessStartInfo del = new ProcessStartInfo();
-                 del.FileName = "IP收集器.exe";
-                 Process proce = new Process();
-                 proce.StartInfo = del;
-                 proce.Start();
+                 ProcessStartInfo processStartInfo = new ProcessStartInfo();
+                 processStartInfo.FileName = "IP收集器.exe";
+                 Process process = new Process();
+                 process.StartInfo = processStartInfo;
+                 process.Start();
             }
             catch { }
         }

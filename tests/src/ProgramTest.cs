@@ -348,7 +348,7 @@ namespace SNShare.Tests.Running
             Control.CheckForIllegalCrossThreadCalls = false;
             try
             {
-                Client().GetLanUserSearch().CanIncetProtocol("127.0.0.1", "CanIncept/127.0.0.1/0/" + Driver.Root + "\\d.txt/");
+                Client().GetLanUserSearch().CanInceptProtocol("127.0.0.1", "CanIncept/127.0.0.1/0/" + Driver.Root + "\\d.txt/");
                 Form box = null;
                 Driver.WaitFor(delegate
                 {
