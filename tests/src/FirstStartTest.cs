@@ -7,7 +7,7 @@ using NUnit.Framework;
 
 namespace SNShare.Tests.FirstStart
 {
-    // Job 1 (first start), 12 (exit) and 13 (auto-run): a start with no saved root and with the
+    // The first start, the exit and the auto-run: a start with no saved root and with the
     // AUTORUN marker. Runs in a process of its own: the program binds its ports once.
     [TestFixture]
     public class FirstStartTest

@@ -11,7 +11,8 @@ using RNSDataStruct;
 
 namespace SNShare.Tests.Running
 {
-    // Job 15 and the rules of the share index (004) and of the ranked search (006, 007).
+    // A ranked search over loopback, and the rules of the share index (LanFiles) and of the ranked
+    // search (ResourceSearch, Search).
     [TestFixture]
     public class IndexAndSearchTest
     {
@@ -93,7 +94,7 @@ namespace SNShare.Tests.Running
         }
 
         [Test]
-        public void Job15_ASearchOverLoopbackReturnsTheMatchingFilesBestFirst()
+        public void ASearchOverLoopbackReturnsTheMatchingFilesBestFirst()
         {
             ResourceSearch.ResourceSearch search = new ResourceSearch.ResourceSearch(Folder("song one.mp3", "song.txt", "other.doc"), IPAddress.Loopback);
             try

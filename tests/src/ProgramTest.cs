@@ -160,7 +160,7 @@ namespace SNShare.Tests.Running
         }
 
         [Test]
-        public void Job01_13_ALaterStartReadsTheSavedRootWithoutAskingAndLeavesAutoRunAlone()
+        public void ALaterStartReadsTheSavedRootWithoutAskingAndLeavesAutoRunAlone()
         {
             foreach (Form f in Application.OpenForms)
                 Assert.IsNotInstanceOf(typeof(SetRootFolder), f);
@@ -171,7 +171,7 @@ namespace SNShare.Tests.Running
         }
 
         [Test]
-        public void Job02_TheStartScanAddsThisMachineUnderTheOnlineUsers()
+        public void TheStartScanAddsThisMachineUnderTheOnlineUsers()
         {
             WaitForOnline(0);
             TreeNode user = Driver.UI(delegate { return Driver.Get<TreeView>("usersView").Nodes[0].Nodes[0]; });
@@ -180,7 +180,7 @@ namespace SNShare.Tests.Running
         }
 
         [Test]
-        public void Job03_AnAreaOfTheChosenProvinceIsScannedAndItsUsersListed()
+        public void AnAreaOfTheChosenProvinceIsScannedAndItsUsersListed()
         {
             Directory.CreateDirectory("IP分布");
             File.WriteAllText(Path.Combine("IP分布", "高校.txt"), "127.0.0.1/127.0.0.1/本机\r\n");
@@ -193,14 +193,14 @@ namespace SNShare.Tests.Running
         }
 
         [Test]
-        public void Job04_AddAreaStartsTheCollector()
+        public void AddAreaStartsTheCollector()
         {
             Driver.Call("添加局域ToolStripMenuItem_Click", null, EventArgs.Empty);
             Driver.WaitFor(delegate { return Driver.CommandLines("IP收集器.exe").Count == 1; }, 10, "IP收集器.exe");
         }
 
         [Test]
-        public void Job05_BrowseOpensAFolderGoesUpSwitchesAndClosesTabs()
+        public void BrowseOpensAFolderGoesUpSwitchesAndClosesTabs()
         {
             ListView view = Connect();
             // The shown tab is refilled at each step, while the window paints it.
@@ -238,7 +238,7 @@ namespace SNShare.Tests.Running
         }
 
         [Test]
-        public void Job06_DoubleClickingAFileDownloadsItWhole()
+        public void DoubleClickingAFileDownloadsItWhole()
         {
             ListView view = Connect();
             Click(view, "big.bin", MouseButtons.Left, "FileExplore_MouseDoubleClick");
@@ -248,7 +248,7 @@ namespace SNShare.Tests.Running
         }
 
         [Test]
-        public void Job06_AFileOfExactlyOneMiBAndAFileDownloadedTwiceArriveWholeAndALockedFileIsGivenUp()
+        public void AFileOfExactlyOneMiBAndAFileDownloadedTwiceArriveWholeAndALockedFileIsGivenUp()
         {
             Download("mib.bin");
             Driver.WaitForFile("mib(0).bin", mib);
@@ -277,7 +277,7 @@ namespace SNShare.Tests.Running
         }
 
         [Test]
-        public void Job07_DownloadOnAFolderRecreatesItsTree()
+        public void DownloadOnAFolderRecreatesItsTree()
         {
             ListView view = Connect();
             Click(view, "dir", MouseButtons.Right, "fileExplore_MouseDown");
@@ -289,7 +289,7 @@ namespace SNShare.Tests.Running
         }
 
         [Test]
-        public void Job08_ASearchListsTheMatchesOfOnlineUsersAndDownloadsOne()
+        public void ASearchListsTheMatchesOfOnlineUsersAndDownloadsOne()
         {
             WaitForOnline(0);
             int before = Tabs().Count;
@@ -325,7 +325,7 @@ namespace SNShare.Tests.Running
         }
 
         [Test]
-        public void Job09_ARequestIsListedAndTheFileOfferedInAnswerDownloads()
+        public void ARequestIsListedAndTheFileOfferedInAnswerDownloads()
         {
             WaitForOnline(0);
             ListBox info = Driver.Get<ListBox>("infoBox");
@@ -341,7 +341,7 @@ namespace SNShare.Tests.Running
         }
 
         [Test]
-        public void Job10_ASentFileIsConfirmedAndDownloaded()
+        public void ASentFileIsConfirmedAndDownloaded()
         {
             // Mono's modal box, shown on the listener's thread, enables and disables the main
             // window from there; the cross-thread check is off while it is open.
@@ -372,7 +372,7 @@ namespace SNShare.Tests.Running
         }
 
         [Test]
-        public void Job11_HelpHandsTheHelpPageToTheViewer()
+        public void HelpHandsTheHelpPageToTheViewer()
         {
             string viewer = Path.Combine(Path.GetDirectoryName(Driver.RootSlash), "viewer.sh");
             File.WriteAllText(viewer, "#!/bin/sh\necho \"$@\" > \"$0.out\"\n");
@@ -385,7 +385,7 @@ namespace SNShare.Tests.Running
         }
 
         [Test]
-        public void Job12_TheTrayIconAnimatesAndTheMessageListsClear()
+        public void TheTrayIconAnimatesAndTheMessageListsClear()
         {
             int ico = Driver.Get<int>("ico");
             Driver.WaitFor(delegate { return Driver.Get<int>("ico") != ico; }, 5, "the next frame");
@@ -397,7 +397,7 @@ namespace SNShare.Tests.Running
         }
 
         [Test]
-        public void Job14_FileServerListsFoldersAnswersSearchesAndChangesItsRoot()
+        public void FileServerListsFoldersAnswersSearchesAndChangesItsRoot()
         {
             LanUserSearch search = Client().GetLanUserSearch();
             List<string> answers = new List<string>();
