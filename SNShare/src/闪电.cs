@@ -538,6 +538,7 @@ namespace SNShare
         }
         private void SNShare_FormClosing(object sender, FormClosingEventArgs e)
         {
+            notifyIcon1.Visible = false;  //托盘图标先隐藏, 否则Mono的终结器会在退出后处理它
             try
             {
                 server.Close();

@@ -57,6 +57,8 @@ namespace SNShare.Tests.FirstStart
                 Thread.Sleep(100);
             Assert.IsTrue(Driver.Form.IsDisposed, "the window is closed");
             Assert.IsTrue(((FileShare.Server)Driver.Get(Driver.Form, "server")).IsExit, "the server is closed");
+            // A tray icon still shown at the close is left to Mono's finalizer, which keeps the process alive.
+            Assert.IsFalse(((NotifyIcon)Driver.Get(Driver.Form, "notifyIcon1")).Visible, "the tray icon is hidden");
         }
     }
 }
